@@ -1,0 +1,75 @@
+using UnityEngine;
+
+public class Boss : MonoBehaviour{
+	public BossType type;
+	public GameObject go;
+	// Use this for initialization
+	void Start () {
+		
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	public void SkillUse(){
+		// The fire boss only shoots on turns where movementTurnsA is above zero, while the spawn
+		// boss acts only when it is exactly zero.
+		if(this.type == BossType.Fire && this.GetComponent<Enemy>().movementTurnsA > 0){
+			GetComponent<SpriteRenderer>().color = new Color(1.0f,0,0);
+			GameObject t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+			// Each fire is aimed at "Player" with a unit direction and is registered with the
+			// GameManager so it takes part in turn updates.
+			t.GetComponent<Fire>().SetFire("Player",new Vector3(0,-1),1);
+			GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+			t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+			t.GetComponent<Fire>().SetFire("Player",new Vector3(0,1),1);
+			GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+			t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+			t.GetComponent<Fire>().SetFire("Player",new Vector3(1,0),1);
+			GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+			t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+			t.GetComponent<Fire>().SetFire("Player",new Vector3(-1,0),1);
+			GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+			// At 3 HP or less the boss adds the four diagonals, giving eight fires per use instead
+			// of four.
+			if(GetComponent<Enemy>().GetHP() <= 3){
+				t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+				t.GetComponent<Fire>().SetFire("Player",new Vector3(1,-1),1);
+				GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+				t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+				t.GetComponent<Fire>().SetFire("Player",new Vector3(-1,+1),1);
+				GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+				t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+				t.GetComponent<Fire>().SetFire("Player",new Vector3(+1,+1),1);
+				GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+				t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
+				t.GetComponent<Fire>().SetFire("Player",new Vector3(-1,-1),1);
+				GameManager.instance.AddFireToList(t.GetComponent<Fire>());
+			}
+		}
+		// Directions are tried in the order up, down, left, right; the first one that
+		// AttemptClickAny reports as free gets the new enemy.
+		if(this.type == BossType.Spawn && this.GetComponent<Enemy>().movementTurnsA == 0){
+			// This placeholder object is created before the checks and is what n still points to
+			// if every side is blocked.
+			GameObject n = new GameObject();
+			if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(0,1))){
+				n = Instantiate(go, transform.position+new Vector3(0,1), Quaternion.identity) as GameObject;
+			}
+			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(0,-1))){
+				n = Instantiate(go, transform.position+new Vector3(0,-1), Quaternion.identity) as GameObject;
+			}
+			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(-1,0))){
+				n = Instantiate(go, transform.position+new Vector3(-1,0), Quaternion.identity) as GameObject;
+			}
+			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(1,0))){
+				n = Instantiate(go, transform.position+new Vector3(1,0), Quaternion.identity) as GameObject;
+			}
+			// This runs even when no spawn happened, so it then acts on the placeholder object
+			// from above.
+			n.GetComponent<Enemy>().SetNormalEnemy();
+		}
+	}
+}
