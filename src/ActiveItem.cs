@@ -54,13 +54,13 @@ public class ActiveItem : MonoBehaviour
         CDAtual = CDMax;
         SetDescription();
 
-        if (type == ActiveItems.Bomb)
+        if (type == ActiveItems.DamageRoom)
         {
             //explode ao redor
             Instantiate(go, FindObjectOfType<Player>().transform.position, Quaternion.identity);
             for (int i = 0; i < GameManager.instance.enemies.Count; i++)
             {
-                // Only visible enemies are affected, so the same rule holds for Bomb, Stun,
+                // Only visible enemies are affected, so the same rule holds for DamageRoom, Stun,
                 // Confusion and Poison.
                 if (GameManager.instance.enemies[i].isVisible)
                 {

@@ -1331,7 +1331,7 @@ public class Player : MovingObject {
 					// The damage type comes from the equipped melee weapon's material even though
 					// the hit is resolved here. GetDamage also decrements buff and debuff turns,
 					// so it must run exactly once per attack.
-					exp.GetComponent<Enemy> ().OnHit (GetDamage (), weapon.GetComponent<Weapon> ().material == WeaponMaterial.Dark ? DamageType.Dark : DamageType.Physical);
+					exp.GetComponent<Enemy> ().OnHit (GetDamage (), weapon.GetComponent<Weapon> ().material == WeaponMaterial.Dark ? DamageType.Shadow : DamageType.Physical);
 					OnAttack ();
 					if (exp.GetComponent<Enemy> ().type != EliteType.Retaliate) {
 						// The counter-attack is resolved in a fixed priority: a block debuff

@@ -28,7 +28,7 @@ public class Potion : MonoBehaviour {
 			return GameObject.FindObjectOfType<SystemInfo>().lang == SystemLanguage.English?"Defense decreased":"Sua defesa foi reduzida";
 		if(effect == PotionEffect.DecreaseDmg)
 			return GameObject.FindObjectOfType<SystemInfo>().lang == SystemLanguage.English?"Damage decresed":"Seu dano foi reduzido";
-		if(effect == PotionEffect.Protected)
+		if(effect == PotionEffect.Heal)
 			return GameObject.FindObjectOfType<SystemInfo>().lang == SystemLanguage.English?"You were blessed":"Voce foi abencoado";
 		if(effect == PotionEffect.IncreaseDmg)
 			return GameObject.FindObjectOfType<SystemInfo>().lang == SystemLanguage.English?"Damage incresed":"Seu dano foi aumentado";

@@ -35,7 +35,7 @@ public class Quest : MonoBehaviour {
 			descriptionEnglish = "Have "+qtMax+" gold.";
 			isQt = true;
 		}
-		if(t == QuestType.KillAll){
+		if(t == QuestType.Kill100){
 			qtMax = 250;
 			nameQuest = "Assassino";
 			description = "Mate "+qtMax+" inimigos.";
@@ -120,7 +120,7 @@ public class Quest : MonoBehaviour {
 	public void AddKill(){
 		if(isComplete)
 			return;
-		if(type == QuestType.KillAll){
+		if(type == QuestType.Kill100){
 			qtAtual ++;
 			PlayerPrefs.SetInt("Kill100",qtAtual);
 			CheckComplete();
