@@ -1232,6 +1232,11 @@ public partial class BoardManager : MonoBehaviour
 			InstantiateBoard (GetResourceWithGold(), pos);
 			positions.Remove (pos);
 		}
+		if (placeTrap) {
+			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
+			InstantiateBoard (traps [UnityEngine.Random.Range (0, traps.Length)], pos);
+			positions.Remove (pos);
+		}
 		if (placeGamble) {
 			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
 			InstantiateBoard (gambles [UnityEngine.Random.Range (0, gambles.Length)], pos);

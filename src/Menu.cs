@@ -19,6 +19,7 @@ public class Menu : MonoBehaviour {
         }
 
         GameObject.Find("ShipInit").transform.SetSiblingIndex(100);
+        StartCoroutine(MoveWorld());
 	}
 	
 	// Update is called once per frame

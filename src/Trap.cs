@@ -15,7 +15,16 @@ public class Trap : MonoBehaviour
 	void Start () {
         // Random start offset in [0, cdMax) so traps with the same cooldown do not fire together.
         cdAtual = Random.Range(0, cdMax);
+        GameManager.instance.AddTrapToList(this);
 	}
+
+    /// <summary>
+    /// Unregisters the trap however it is destroyed, so the manager never keeps a destroyed trap.
+    /// </summary>
+    private void OnDestroy()
+    {
+        GameManager.instance.RemoveTrapFromList(this);
+    }
 	
     public void UpdateTrap()
     {
