@@ -50,6 +50,15 @@ public class QuestMenu : MonoBehaviour {
 	Vector3 posBox;
 	int isWaitingForClick = 0;
 	void Awake() {
+		StoreEvents.OnSoomlaStoreInitialized += onSoomlaStoreInitialized;
+		StoreEvents.OnMarketPurchase += onMarketPurchase;
+		SoomlaStore.Initialize(new GameAssets());
+	}
+
+	// The store's events outlive the scene, so a closed Quest screen stops listening.
+	void OnDestroy() {
+		StoreEvents.OnSoomlaStoreInitialized -= onSoomlaStoreInitialized;
+		StoreEvents.OnMarketPurchase -= onMarketPurchase;
 	}
 	
 	public void ShowAd(){
