@@ -163,7 +163,7 @@ public class GameManager : MonoBehaviour {
 			boardScript.SetupScene(level);
 		else{
 			FindObjectOfType<Player>().MoveIntro((FindObjectOfType<SystemInfo>() == null || FindObjectOfType<SystemInfo>().lang == SystemLanguage.English ? "Game Completed" : "Jogo Completo!"));
-			FindObjectOfType<Player>().SetWindowScore(true);
+			StartCoroutine(FindObjectOfType<Player>().SetWindowScore(true));
 			if(FindObjectOfType<SystemInfo>() != null)
 				FindObjectOfType<SystemInfo>().CompleteGame();
 			// Invoked by name, so the string must match LoadMenu.

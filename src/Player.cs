@@ -1712,7 +1712,7 @@ public class Player : MovingObject {
     /// </summary>
     private void OnTriggerExit2D(Collider2D other)
     {
-        if (other.tag == "Weapon" || other.tag == "Helm" || other.tag == "Armor" || other.tag == "Boots" || other.tag == "ActiveItem" || other.tag == "GoldExplode")
+        if (other.tag == "Weapon" || other.tag == "Bow" || other.tag == "Helm" || other.tag == "Armor" || other.tag == "Boots" || other.tag == "ActiveItem" || other.tag == "GoldExplode")
         {
             other.gameObject.GetComponent<Equip>().pickUp = true;
         }
