@@ -94,6 +94,11 @@ namespace UnityEngine
 
 		// ---------------- host side ----------------
 
+		public static IReadOnlyList<Component> Components(GameObject go)
+		{
+			return go.components;
+		}
+
 		public static void RegisterScene(string name, Action build)
 		{
 			scenes[name] = build;
@@ -265,7 +270,7 @@ namespace UnityEngine
 		{
 			if (go.isAsset || from == to)
 				return;
-			byName[from].Remove(go);
+			Unindex(byName, from, go);
 			Index(byName, to, go);
 		}
 
@@ -273,8 +278,17 @@ namespace UnityEngine
 		{
 			if (go.isAsset || from == to)
 				return;
-			byTag[from].Remove(go);
+			Unindex(byTag, from, go);
 			Index(byTag, to, go);
+		}
+
+		// Searched from the end, where a new object's entry lies.
+		static void Unindex(Dictionary<string, List<GameObject>> index, string key, GameObject go)
+		{
+			List<GameObject> list = index[key ?? ""];
+			int i = list.LastIndexOf(go);
+			if (i >= 0)
+				list.RemoveAt(i);
 		}
 
 		static void Index(Dictionary<string, List<GameObject>> index, string key, GameObject go)
