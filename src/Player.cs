@@ -1901,6 +1901,7 @@ public class Player : MovingObject {
             item.AddComponent<Potion>();
             item.GetComponent<Potion>().effect = other.GetComponent<Potion>().effect;
             item.GetComponent<Potion>().colorName = other.GetComponent<Potion>().colorName;
+            item.GetComponent<Potion>().colorNameEnglish = other.GetComponent<Potion>().colorNameEnglish;
             if (FindObjectOfType<SystemInfo>().lang == SystemLanguage.English)
             {
                 SetMiscText("A " + item.GetComponent<Potion>().GetColorName() + " " + item.GetComponent<ItemSelectDescription>().GetDescription());
