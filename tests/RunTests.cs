@@ -1,0 +1,252 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Object = UnityEngine.Object;
+
+/// <summary>Jobs 5 to 13: a run's floor, sight, moves, attacks, the enemies' turn and pickups.</summary>
+public class RunTests : GameTest
+{
+	[Fact]
+	public void NewRunBuildsAFloorAndBootsTheHud()
+	{
+		StartAtMain();
+		PlayerPrefs.SetInt("PlayedTutorial", 1);
+		Do("call Menu Load");
+		Assert.Contains("DescricaoMisc: System Initializing", Look());
+		Do("fire");
+		Assert.Equal(0.5f, Player.setupTime);
+		Do("wait 6");
+		string screen = Look();
+		Assert.Contains("DescricaoMisc: Initialization complete", screen);
+		Assert.Contains("Health: full full full", screen);
+		Assert.Contains("Shield: full full full", screen);
+		Assert.Contains("FoodText: x100", screen);
+
+		Assert.Single(Tagged("Exit"));
+		Assert.NotEmpty(Tagged("SecretWall"));
+		Assert.NotEmpty(Tagged("Chest"));
+		Assert.NotEmpty(GameManager.instance.enemies);
+		Assert.Contains(Object.FindObjectsOfType<NPC>(), n => n.type == NPCType.Shop || n.type == NPCType.Gambler || n.type == NPCType.Enchanter);
+
+		Arrow arrow = Object.FindObjectOfType<Arrow>();
+		Assert.False(arrow.enabledItem);
+		Place(Item("Misc_Key"), 1, 0);
+		Tap(1, 0);
+		Assert.True(arrow.enabledItem);
+		Assert.Equal(Tagged("Exit")[0].transform, arrow.exit);
+
+		Do("call Main Camera Reload");
+		Assert.Equal(2, GameManager.instance.level);
+		Assert.Contains(Object.FindObjectsOfType<Misc>(), m => m.type == MiscItems.Sapling && m.transform.position == new Vector3(3, 3));
+	}
+
+	[Fact]
+	public void LightFollowsFuelAndWallsCastShadows()
+	{
+		Player p = Room1();
+		Assert.NotEqual(0, Board.shadowMap[6][4]);
+		Assert.Equal(0, Board.shadowMap[4][6]);
+		Assert.Contains("Board around (4, 3)", Look());
+
+		Enemy hidden = PlaceEnemy(Board.enemyTiles1[1], 0, 3);
+		Enemy seen = PlaceEnemy(Board.enemyTiles1[1], -2, 1);
+		Assert.False(hidden.sawPlayer);
+		Assert.True(seen.sawPlayer);
+		Assert.Equal(1f, Board.shadows[4][6].GetComponent<SpriteRenderer>().color.a);
+		p.items.Add(MiscItems.Binoculos);
+		Board.ComputeShadows();
+		Assert.Equal(0f, Board.shadows[4][6].GetComponent<SpriteRenderer>().color.a);
+
+		p.lampFuel = 0;
+		Board.ComputeShadows();
+		Assert.Equal(0, Board.shadowMap[6][4]);
+		p.items.Add(MiscItems.Vision);
+		p.lampFuel = 100;
+		Board.ComputeShadows();
+		Assert.NotEqual(0, Board.shadowMap[4][6]);
+
+		Do("call Main Camera RemoveShadows");
+		Assert.Equal(0f, Board.shadows[9][8].GetComponent<SpriteRenderer>().color.a);
+		Do("call Main Camera RemoveShadows");
+		Assert.Equal(1f, Board.shadows[9][8].GetComponent<SpriteRenderer>().color.a);
+	}
+
+	[Fact]
+	public void MovingCostsFuelGivesBackShieldAndFarMarkersTeleport()
+	{
+		Player p = Arena();
+		Vector3 start = p.transform.position;
+		p.shield = 1;
+		Do("key D");
+		Assert.Equal(start + new Vector3(1, 0), p.transform.position);
+		Assert.Equal(99, p.lampFuel);
+		Assert.Equal(1.5f, p.shield);
+		Assert.Contains("FoodText: x99", Look());
+		Assert.Contains("Shield: full half empty", Look());
+
+		Place(Item("Boots_Jump"), -1, 0);
+		Tap(-1, 0);
+		Assert.Contains(p.weaponRange, m => m != null && m.transform.position.x == p.transform.position.x - 2);
+		Tap(-2, 0, 2);
+		Assert.Equal(start - new Vector3(2, 0), p.transform.position);
+		Assert.Equal(97, p.lampFuel);
+
+		p.items.Add(MiscItems.GroundTime);
+		Tap(1, 0);
+		Tap(-1, 0);
+		int fuel = p.lampFuel;
+		Tap(1, 0);
+		Assert.Equal(fuel, p.lampFuel);
+	}
+
+	[Fact]
+	public void MeleeHitsGetBlockedKillsDropGoldAndCount()
+	{
+		Player p = Arena();
+		Enemy dummy = PlaceEnemy(Board.enemyTiles1[1], 1, 0);
+		Do("key Space");
+		Assert.Contains("x", Look());
+		Tap(1, 0);
+		Assert.Equal(1f, dummy.GetHP());
+		Assert.Equal(2f, p.shield);
+
+		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
+		Do("wait 1");
+		Tap(1, 0);
+		Assert.True(dummy == null);
+		Assert.Equal(1, info.quests[0].qtAtual);
+		Assert.Equal(1, PlayerPrefs.GetInt("Kill100"));
+		Assert.Equal(1, p.enemiesKilled);
+		Assert.Contains(Tagged("Gold"), g => g.transform.position == p.transform.position + new Vector3(1, 0));
+
+		p.weapon.GetComponent<Weapon>().material = WeaponMaterial.Dark;
+		Enemy victim = PlaceEnemy(Board.enemyTiles1[0], 0, 1);
+		Do("key Space");
+		Tap(0, 1);
+		Assert.True(victim != null && victim.isShadow);
+	}
+
+	[Fact]
+	public void BowShotsFlyStickAndDropTheArrow()
+	{
+		Player p = Arena();
+		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
+		Enemy target = PlaceEnemy(Board.enemyTiles1[1], -2, 0);
+		Do("key Space", "key Space");
+		Assert.Same(p.bow.GetComponent<Weapon>(), p.GetWeapon());
+		Tap(-2, 0);
+		Assert.Equal(0, p.bullets);
+		Assert.True(target.hasArrow);
+		Assert.Equal(1f, target.GetHP());
+		target.OnHit(1);
+		Do("wait 1");
+		Assert.Contains(Tagged("Projectile"), a => a.transform.position == p.transform.position - new Vector3(2, 0) && !a.GetComponent<Bullet>().isFlying);
+		Tap(-1, 0);
+		Tap(-1, 0);
+		Do("wait 1");
+		Assert.Equal(1, p.bullets);
+
+		Enemy hunted = PlaceEnemy(Board.enemyTiles1[0], 2, 0);
+		Do("key Space", "key Space");
+		Tap(2, 0);
+		Do("wait 1");
+		Assert.True(hunted == null);
+		Assert.Equal(1, info.quests[1].qtAtual);
+	}
+
+	[Fact]
+	public void ShovelDigsAWallAndAstralWalksThroughOne()
+	{
+		Player p = Room1();
+		Do("wait 1", "key W");
+		Assert.Equal(new Vector3(4, 4), p.transform.position);
+		p.weapon = Object.Instantiate(Item("Weapon_Shovel"));
+		Do("key Space");
+		Tap(0, 1);
+		Tap(0, 1);
+		Assert.Equal(0, Board.GetMapa(4, 5));
+		Do("key Space", "key Space", "key W");
+		Assert.Equal(new Vector3(4, 5), p.transform.position);
+
+		p.items.Add(MiscItems.Astral);
+		p.SetRange();
+		Tap(-1, 0);
+		Assert.Equal(new Vector3(3, 5), p.transform.position);
+	}
+
+	[Fact]
+	public void EnemiesThatSawThePlayerChaseAndBumpAttack()
+	{
+		Player p = Arena();
+		Enemy slime = PlaceEnemy(Board.enemyTiles1[0], -2, 0);
+		Assert.True(slime.sawPlayer);
+		Assert.DoesNotContain("UIMoveText(Clone)", Look());
+		Tap(-2, 0, 0.1f);
+		Assert.Contains("UIMoveText(Clone): 0/1", Look());
+		Do("call Player SkipTurn");
+		Assert.Equal(p.transform.position + new Vector3(-1, 0), slime.transform.position);
+		Assert.Equal(1, slime.movementSpeedA);
+		Do("call Player SkipTurn");
+		Assert.Equal(3f, p.hp);
+		Do("call Player SkipTurn");
+		Assert.Equal(2.5f, p.hp);
+	}
+
+	[Fact]
+	public void SkippingATurnCostsFuelAndLetsEnemiesAct()
+	{
+		Player p = Arena();
+		Enemy slime = PlaceEnemy(Board.enemyTiles1[0], -2, 0);
+		Vector3 before = slime.transform.position;
+		Do("call Player SkipTurn");
+		Assert.Equal(99, p.lampFuel);
+		Assert.NotEqual(before, slime.transform.position);
+		Assert.True(GameManager.instance.playersTurn);
+	}
+
+	[Fact]
+	public void PickupsFillTheirCounters()
+	{
+		Player p = Arena();
+		p.items.Add(MiscItems.Wallet);
+		GameManager.instance.gold.GetComponent<Gold>().SetQt(8);
+		Place(GameManager.instance.gold, 1, 0);
+		Tap(1, 0);
+		Assert.Equal(10, p.gold);
+		Assert.Contains("GoldText: x10", Look());
+
+		p.hp = 1;
+		p.GetComponent<HealthBar>().UpdateHP(1);
+		p.items.Add(MiscItems.HeartDouble);
+		Place(Board.hpTiles[1], -1, 0);
+		Tap(-1, 0);
+		Assert.Equal(3f, p.hp);
+
+		int fuel = p.lampFuel;
+		Place(Board.fuelTiles[0], 1, 0);
+		Tap(1, 0);
+		Assert.Equal(fuel - 1 + 10, p.lampFuel);
+
+		Place(Board.resourceTiles[3], -1, 0);
+		Tap(-1, 0);
+		Assert.Equal(2, p.bullets);
+
+		GameObject dagger = p.weapon;
+		Place(Item("Weapon_LongSword"), 1, 0);
+		Tap(1, 0);
+		Assert.Equal(WeaponType.LongSword, p.weapon.GetComponent<Weapon>().type);
+		Tap(-1, 0);
+		Tap(1, 0);
+		Assert.Equal(WeaponType.Dagger, p.weapon.GetComponent<Weapon>().type);
+		Assert.NotSame(dagger, p.weapon);
+
+		Place(Item("Active_Heal"), -1, 0);
+		Tap(-1, 0);
+		Assert.Equal(ActiveItems.Heal, p.activeItem.GetComponent<ActiveItem>().type);
+
+		Place(GameManager.instance.potions[0], 0, 1);
+		Tap(0, 1);
+		Assert.Contains(MiscItems.Potion, p.items);
+		Assert.Contains("DescricaoMisc: A Red potion.", Look());
+	}
+}
