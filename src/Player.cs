@@ -1072,28 +1072,28 @@ public class Player : MovingObject {
 
 		if (Input.GetKeyDown (KeyCode.W)) {
 			for (int i = 0; i < weaponRange.Length; i++) {
-				if (weaponRange [i].transform.position.y > transform.position.y) {
+				if (weaponRange [i] != null && weaponRange [i].transform.position.y > transform.position.y) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
 				}
 			}
 		}
 		if (Input.GetKeyDown (KeyCode.A)) {
 			for (int i = 0; i < weaponRange.Length; i++) {
-				if (weaponRange [i].transform.position.x < transform.position.x) {
+				if (weaponRange [i] != null && weaponRange [i].transform.position.x < transform.position.x) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
 				}
 			}
 		}
 		if (Input.GetKeyDown (KeyCode.S)) {
 			for (int i = 0; i < weaponRange.Length; i++) {
-				if (weaponRange [i].transform.position.y < transform.position.y) {
+				if (weaponRange [i] != null && weaponRange [i].transform.position.y < transform.position.y) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
 				}
 			}
 		}
 		if (Input.GetKeyDown (KeyCode.D)) {
 			for (int i = 0; i < weaponRange.Length; i++) {
-				if (weaponRange [i].transform.position.x > transform.position.x) {
+				if (weaponRange [i] != null && weaponRange [i].transform.position.x > transform.position.x) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
 				}
 			}
