@@ -14,7 +14,7 @@ namespace Example
 {
 	public static class Host
 	{
-		public const string Usage = "Commands: click X Y | key W|A|S|D|Space | fire | call NAME[#N] METHOD [ARG] | wait SECONDS | look | quit";
+		public const string Usage = "Commands: click X Y | key W|A|S|D|Space | fire | call NAME[#N] [COMPONENT.]METHOD [ARG] | wait SECONDS | look | quit";
 
 		/// <summary>Starts afresh at Main, Unity's first scene, with its own data folder and seed.</summary>
 		public static void Start(string dataFolder, int seed)
@@ -97,9 +97,12 @@ namespace Example
 				if (go == null)
 					continue;
 				string arg = k + 1 < t.Length ? string.Join(" ", t, k + 1, t.Length - k - 1) : null;
+				// COMPONENT.METHOD picks the component where several have the method.
+				string[] method = t[k].Split('.');
 				foreach (Component c in Engine.Components(go))
 					foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
-						if (m.Name == t[k] && m.GetParameters().Length == (arg == null ? 0 : 1))
+						if (m.Name == method[method.Length - 1] && (method.Length == 1 || c.GetType().Name == method[0])
+						    && m.GetParameters().Length == (arg == null ? 0 : 1))
 						{
 							object[] args = arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) };
 							try

@@ -252,7 +252,8 @@ namespace Example
 			{
 				Sprite(go, "Fire", "Units");
 				Box(go, true);
-				go.AddComponent<Fire>().blockingLayer = 1 << BlockingLayer;
+				// Nothing blocks a fire's step: it burns what it reaches and dies on a wall tile.
+				go.AddComponent<Fire>();
 			});
 		}
 
