@@ -105,7 +105,7 @@ public class RunTests : GameTest
 		Player p = Arena();
 		Enemy dummy = PlaceEnemy(Board.enemyTiles1[1], 1, 0);
 		Do("key Space");
-		Assert.Contains("x", Look());
+		Assert.All(p.weaponRange, m => Assert.Equal(SelectType.Attack, m.GetComponent<Select>().type));
 		Tap(1, 0);
 		Assert.Equal(1f, dummy.GetHP());
 		Assert.Equal(2f, p.shield);
