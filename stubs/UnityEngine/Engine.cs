@@ -554,7 +554,7 @@ namespace UnityEngine
 			for (Type t = type; t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsNotSerialized || f.IsInitOnly)
+					if ((f.Attributes & FieldAttributes.NotSerialized) != 0 || f.IsInitOnly)
 						continue;
 					if (t.Assembly == engine || (f.IsPublic && Serializable(f.FieldType, false)))
 						list.Add(f);
