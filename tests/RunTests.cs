@@ -248,5 +248,14 @@ public class RunTests : GameTest
 		Tap(0, 1);
 		Assert.Contains(MiscItems.Potion, p.items);
 		Assert.Contains("DescricaoMisc: A Red potion.", Look());
+
+		GameObject oldBow = p.bow;
+		Place(Item("Weapon_Bow"), 0, -1);
+		Tap(0, -1);
+		Assert.NotSame(oldBow, p.bow);
+		GameObject newBow = p.bow;
+		Tap(0, 1);
+		Tap(0, -1);
+		Assert.NotSame(newBow, p.bow);
 	}
 }
