@@ -294,6 +294,29 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void WallsStopArrowsAndArrowItemsSplashAndReturnThem()
+	{
+		Player p = Room1();
+		Enemy behind = PlaceEnemy(Board.enemyTiles1[1], 0, 3);
+		Do("key Space", "key Space");
+		Tap(0, 3);
+		Assert.Equal(2f, behind.GetHP());
+		Assert.Empty(Tagged("Projectile"));
+		Assert.Equal(0, p.bullets);
+
+		p.bullets = 1;
+		p.items.Add(MiscItems.ArrowExplode);
+		p.items.Add(MiscItems.KillingBlow);
+		Enemy target = PlaceEnemy(Board.enemyTiles1[0], -2, 0);
+		Enemy neighbour = PlaceEnemy(Board.enemyTiles1[1], -2, -1);
+		Do("key Space", "key Space");
+		Tap(-2, 0);
+		Assert.True(target == null);
+		Assert.Equal(1.5f, neighbour.GetHP());
+		Assert.Equal(1, p.bullets);
+	}
+
+	[Fact]
 	public void ATapOutsideEveryMarkerDoesNothing()
 	{
 		Player p = Arena();
