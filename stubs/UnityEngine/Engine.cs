@@ -45,7 +45,6 @@ namespace UnityEngine
 		/// <summary>Every exception a script threw and every engine error, as Unity's console shows them.</summary>
 		public static readonly List<string> Errors = new List<string>();
 		public static IReadOnlyList<GameObject> Objects { get { return objects; } }
-		public static int Frame { get { return frame; } }
 
 		internal static int frame;
 		internal static float time, deltaTime = FrameTime, timeScale = 1f, realTime;
