@@ -796,11 +796,12 @@ public class Player : MovingObject {
 
 	/// <summary>
 	/// Skips the intro. StopAllCoroutines also stops the tutorial pulse and the fuel drain
-	/// coroutine, then snaps the HUD to its final full values.
+	/// coroutine, then snaps the HUD to its final full values and lets the player act.
 	/// </summary>
 	public void StopAnimations()
     {
 		base.StopAllCoroutines ();
+		isInitializing = false;
 		hp = hpMax;
 		GetComponent<HealthBar> ().UpdateHP (hp);
 		shield = shieldMax;
@@ -1286,7 +1287,6 @@ public class Player : MovingObject {
             {
                 Vector3 dis = go.transform.position - transform.position;
                 Teleport((int)dis.x, (int)dis.y);
-                EndTurn();
                 SetRange();
             }
         }
@@ -1320,7 +1320,6 @@ public class Player : MovingObject {
                 Shoot((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
                 attacked = true;
                 SoundManager.instance.RandomizeSfx(shootSound);
-                EndTurn();
             }
 			else if (wtype == WeaponType.Dagger || wtype == WeaponType.LongSword || wtype == WeaponType.Shovel) {
 				GameObject exp = AttemptClick<Enemy> ((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
@@ -2618,11 +2617,12 @@ public class Player : MovingObject {
     /// <summary>
     /// Running out of food or health is checked here. An Ankh is consumed before the death screen
     /// is shown: Ankh leaves 1 of 1 HP, fuel 50 and +1 damage. Ankh2 is checked only when there is
-    /// no Ankh, and leaves 0.5 of 1 HP, fuel 0 and +3 damage.
+    /// no Ankh, and leaves 0.5 of 1 HP, fuel 0 and +3 damage. Once the score window shows, later
+    /// hits count no further death.
     /// </summary>
     private void CheckIfGameOver()
     {
-        if (food <= 0 || hp <= 0)
+        if ((food <= 0 || hp <= 0) && !windowScore.activeSelf)
         {
             if (HasMiscItem(MiscItems.Ankh))
             {

@@ -132,10 +132,15 @@ public class RunTests : GameTest
 		Player p = Arena();
 		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
 		Enemy target = PlaceEnemy(Board.enemyTiles1[1], -2, 0);
+		p.Equip(Object.Instantiate(Item("Active_Heal")));
+		Engine.Step();
+		p.activeItem.GetComponent<ActiveItem>().CDAtual = 3;
 		Do("key Space", "key Space");
 		Assert.Same(p.bow.GetComponent<Weapon>(), p.GetWeapon());
 		Tap(-2, 0);
 		Assert.Equal(0, p.bullets);
+		// One shot is one turn.
+		Assert.Equal(2, p.activeItem.GetComponent<ActiveItem>().CDAtual);
 		Assert.True(target.hasArrow);
 		Assert.Equal(1f, target.GetHP());
 		target.OnHit(1);

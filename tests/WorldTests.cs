@@ -208,6 +208,18 @@ public class WorldTests : GameTest
 		Engine.Run(1);
 		Assert.Equal(it, p.transform.position);
 		Assert.NotEqual(it, e.transform.position);
+
+		// One teleport is one turn.
+		p.Equip(Object.Instantiate(Item("Active_Teleport")));
+		Engine.Step();
+		Do("call Player UseActive");
+		ActiveItem teleport = p.activeItem.GetComponent<ActiveItem>();
+		Assert.Equal(4, teleport.CDAtual);
+		GameObject far = p.weaponRange.First(m => m != null && m.transform.position.x == p.transform.position.x + 3);
+		Engine.Tap(far.transform.position.x, far.transform.position.y);
+		Engine.Run(2);
+		Assert.Equal(far.transform.position.x, p.transform.position.x);
+		Assert.Equal(3, teleport.CDAtual);
 	}
 
 	[Fact]
@@ -263,6 +275,7 @@ public class WorldTests : GameTest
 		Assert.Contains("Health: full", Look());
 
 		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
+		p.OnHit(1);
 		p.OnHit(1);
 		Assert.Equal(1, info.quests[4].qtAtual);
 		Assert.Equal(1, PlayerPrefs.GetInt("Die100"));
@@ -365,6 +378,11 @@ public class WorldTests : GameTest
 		int fuel = p.lampFuel;
 		Do("wait 3");
 		Assert.Equal(fuel, p.lampFuel);
+
+		// After the skip the player plays as after the full boot.
+		Vector3 start = p.transform.position;
+		Do("key W", "key D");
+		Assert.NotEqual(start, p.transform.position);
 	}
 
 	[Fact]
