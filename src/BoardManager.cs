@@ -378,6 +378,10 @@ public partial class BoardManager : MonoBehaviour
 	/// </summary>
 	public void RemoveBlock(int x, int y) {
 		SetMapa (x, y, 0);
+		// The wall object leaves walls too, or the next ComputeShadows shows it again.
+		if (walls != null) {
+			walls [x] [y] = null;
+		}
 		Pathfinder.SetMap (mapa);
 		ComputeShadows ();
 	}
@@ -523,6 +527,10 @@ public partial class BoardManager : MonoBehaviour
 	}
 			
 	public int GetMapa(int x, int y){
+		// A cell outside the board reads as the border.
+		if (x < 0 || y < 0 || x >= columns || y >= rows) {
+			return 2;
+		}
 		return mapa [x][y];
 	}
 

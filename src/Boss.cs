@@ -52,9 +52,8 @@ public class Boss : MonoBehaviour{
 		// Directions are tried in the order up, down, left, right; the first one that
 		// AttemptClickAny reports as free gets the new enemy.
 		if(this.type == BossType.Spawn && this.GetComponent<Enemy>().movementTurnsA == 0){
-			// This placeholder object is created before the checks and is what n still points to
-			// if every side is blocked.
-			GameObject n = new GameObject();
+			// n stays null when every side is blocked, and nothing spawns that turn.
+			GameObject n = null;
 			if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(0,1))){
 				n = Instantiate(go, transform.position+new Vector3(0,1), Quaternion.identity) as GameObject;
 			}
@@ -67,9 +66,8 @@ public class Boss : MonoBehaviour{
 			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(1,0))){
 				n = Instantiate(go, transform.position+new Vector3(1,0), Quaternion.identity) as GameObject;
 			}
-			// This runs even when no spawn happened, so it then acts on the placeholder object
-			// from above.
-			n.GetComponent<Enemy>().SetNormalEnemy();
+			if(n != null)
+				n.GetComponent<Enemy>().SetNormalEnemy();
 		}
 	}
 }

@@ -398,6 +398,9 @@ public class Enemy : MovingObject
         {
             OnHit(0.5f, DamageType.Poison);
             poison--;
+            // An enemy the poison kills takes no further action.
+            if (hp <= 0)
+                return;
         }
 
         if (corrosion > 0)
@@ -515,6 +518,15 @@ public class Enemy : MovingObject
 
             if (moveDirection == 3)
                 vertical = 1;
+
+            // Wall objects in the dark are inactive, so the board map turns the mover back there as
+            // a wall in the light does.
+            int cell = GameManager.instance.boardScript.GetMapa((int)transform.position.x + horizontal, (int)transform.position.y + vertical);
+            if (cell == 1 || cell == 2)
+            {
+                moveDirection ^= 1;
+                return;
+            }
 
             AttemptMove(horizontal, vertical);
             return;

@@ -1519,7 +1519,8 @@ public class Player : MovingObject {
     /// <summary>
     /// Rebuilds the clickable markers for the current tool. Each marker sits at z -1 so it renders
     /// and clicks above the board. Cells are kept only where GetMapa is 0; movement also accepts 3,
-    /// and Shovel or Astral accept any cell. Rejected cells leave null entries in the array.
+    /// Shovel accepts any cell and Astral any but the border (2). Rejected cells leave null entries
+    /// in the array.
     /// </summary>
     public void SetRange()
     {
@@ -1577,7 +1578,7 @@ public class Player : MovingObject {
                 Vector3 posP = new Vector3(boots.GetComponent<Boots>().area[i].x, boots.GetComponent<Boots>().area[i].y, -1) + transform.position;
                 if (GameManager.instance.boardScript.GetMapa((int)posP.x, (int)posP.y) == 0
                     || GameManager.instance.boardScript.GetMapa((int)posP.x, (int)posP.y) == 3
-                    || HasMiscItem(MiscItems.Astral))
+                    || HasMiscItem(MiscItems.Astral) && GameManager.instance.boardScript.GetMapa((int)posP.x, (int)posP.y) != 2)
                 {
                     weaponRange[i] = (GameObject)Instantiate(selectObj, posP, Quaternion.identity);
                     weaponRange[i].GetComponent<Select>().SetType(SelectType.Move);

@@ -317,6 +317,23 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
+	public void NoMarkerLeavesTheBoardOrStepsOntoItsBorder()
+	{
+		Player p = Arena();
+		p.items.Add(MiscItems.Astral);
+		p.SetPosition(new Vector3(1, 1));
+		Assert.DoesNotContain(p.weaponRange, m => m != null && (m.transform.position.x < 1 || m.transform.position.y < 1));
+		Assert.Contains(p.weaponRange, m => m != null);
+
+		Do("call Main Camera ReloadBoss");
+		p.SetPosition(new Vector3(2, 4));
+		Do("key Space", "key Space");
+		Assert.Same(p.bow.GetComponent<Weapon>(), p.GetWeapon());
+		Assert.DoesNotContain(p.weaponRange, m => m != null && m.transform.position.x < 0);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void ATapOutsideEveryMarkerDoesNothing()
 	{
 		Player p = Arena();
@@ -353,5 +370,39 @@ public class RuleTests : GameTest
 		float hp = p.hp;
 		Do("call Player SkipTurn", "call Player SkipTurn", "call Player SkipTurn");
 		Assert.True(p.hp < hp);
+	}
+
+	[Fact]
+	public void AnEnemyThePoisonKillsTakesNoFurtherAction()
+	{
+		Player p = StartRun();
+		p.Equip(Object.Instantiate(Item("Active_Poison")));
+		Engine.Step();
+		int enemies = GameManager.instance.enemies.Count;
+		Do("call Player UseActive", "call Player SkipTurn", "call Player SkipTurn", "wait 1");
+		Assert.True(GameManager.instance.enemies.Count < enemies);
+		Assert.True(GameManager.instance.playersTurn);
+	}
+
+	[Fact]
+	public void WallsStopLineMoversInTheDark()
+	{
+		Player p = Arena(19);
+		Vector3 at = p.transform.position;
+		List<Enemy> rollers = new List<Enemy>();
+		for (int x = 1; x < Board.columns - 1; x++)
+			for (int y = 1; y < Board.rows - 1; y++)
+				if (Board.GetMapa(x, y) == 0 && Math.Abs(x - at.x) + Math.Abs(y - at.y) > 12 && (x + y) % 7 == 0)
+				{
+					Enemy e = PlaceEnemy(Board.enemyTiles1[4], x - at.x, y - at.y);
+					e.sawPlayer = true;
+					rollers.Add(e);
+				}
+		for (int turn = 0; turn < 12; turn++)
+		{
+			Do("call Player SkipTurn");
+			Assert.All(rollers.Where(e => e != null), e => Assert.Equal(0, Board.GetMapa((int)e.transform.position.x, (int)e.transform.position.y)));
+		}
+		Assert.Empty(Engine.Errors);
 	}
 }

@@ -162,21 +162,23 @@ public class RunTests : GameTest
 	[Fact]
 	public void ShovelDigsAWallAndAstralWalksThroughOne()
 	{
-		Player p = Room1();
-		Do("wait 1", "key W");
-		Assert.Equal(new Vector3(4, 4), p.transform.position);
+		Player p = Arena(13);
+		// A floor tile of a generated floor below an inner wall.
+		Vector3 at = Enumerable.Range(1, Board.columns - 2).SelectMany(x => Enumerable.Range(1, Board.rows - 3).Select(y => new Vector3(x, y)))
+			.First(c => Board.GetMapa((int)c.x, (int)c.y) == 0 && Board.GetMapa((int)c.x, (int)c.y + 1) == 1 && Board.GetMapa((int)c.x, (int)c.y + 2) == 1);
+		p.SetPosition(at);
 		p.weapon = Object.Instantiate(Item("Weapon_Shovel"));
 		Do("key Space");
 		Tap(0, 1);
 		Tap(0, 1);
-		Assert.Equal(0, Board.GetMapa(4, 5));
+		Assert.Equal(0, Board.GetMapa((int)at.x, (int)at.y + 1));
 		Do("key Space", "key Space", "key W");
-		Assert.Equal(new Vector3(4, 5), p.transform.position);
+		Assert.Equal(at + new Vector3(0, 1), p.transform.position);
 
 		p.items.Add(MiscItems.Astral);
 		p.SetRange();
-		Tap(-1, 0);
-		Assert.Equal(new Vector3(3, 5), p.transform.position);
+		Tap(0, 1);
+		Assert.Equal(at + new Vector3(0, 2), p.transform.position);
 	}
 
 	[Fact]
@@ -200,6 +202,9 @@ public class RunTests : GameTest
 	[Fact]
 	public void SkippingATurnCostsFuelAndLetsEnemiesAct()
 	{
+		// The enemy that seed 13 places on the start tile is destroyed there and never joins the turn.
+		StartRun(13);
+		Assert.All(GameManager.instance.enemies, e => Assert.True(e != null));
 		Player p = Arena();
 		Enemy slime = PlaceEnemy(Board.enemyTiles1[0], -2, 0);
 		Vector3 before = slime.transform.position;

@@ -1,4 +1,5 @@
 using System.Linq;
+using Example;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -137,6 +138,14 @@ public class WorldTests : GameTest
 		for (int i = 0; i < 3 && GameManager.instance.enemies.Count == 1; i++)
 			Do("call Player SkipTurn");
 		Assert.True(GameManager.instance.enemies.Count > 1);
+		// Boxed in, it spawns nothing that turn.
+		for (int i = 0; i < 8; i += 2)
+			Board.InstantiateBoard(Board.chest, spawner.transform.position + new Vector3(Kit.Cross[i], Kit.Cross[i + 1]));
+		int spawned = Object.FindObjectsOfType<Enemy>().Length;
+		spawner.movementTurnsA = 0;
+		spawner.GetComponent<Boss>().SkillUse();
+		Engine.Step();
+		Assert.Equal(spawned, Object.FindObjectsOfType<Enemy>().Length);
 
 		Board.bossTiles = new System.Collections.Generic.List<GameObject> { fireBoss };
 		Do("call Main Camera ReloadBoss");

@@ -251,6 +251,9 @@ namespace UnityEngine
 					if (!go.destroyed && go.activeInHierarchy)
 						foreach (Component c in go.components.ToArray())
 							Awaken(c);
+				// The load ends its frame: what the Awakes destroyed never starts.
+				FlushDestroys();
+				Compact();
 			}
 		}
 
