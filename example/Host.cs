@@ -105,15 +105,7 @@ namespace Example
 						    && m.GetParameters().Length == (arg == null ? 0 : 1))
 						{
 							object[] args = arg == null ? null : new[] { Argument(arg, m.GetParameters()[0].ParameterType) };
-							try
-							{
-								m.Invoke(c, args);
-							}
-							catch (TargetInvocationException e)
-							{
-								Engine.Errors.Add(e.InnerException.ToString());
-								Console.Error.WriteLine(e.InnerException);
-							}
+							Engine.Click(m, c, args);
 							return null;
 						}
 				return "No public method " + t[k] + " on " + name + ".";

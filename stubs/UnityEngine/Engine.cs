@@ -72,6 +72,9 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
 		static bool pendingFire;
 		static Vector2? pendingTap;
+		static MethodInfo clickMethod;
+		static object clickTarget;
+		static object[] clickArgs;
 		static GameObject mouseUpTarget;
 		static Dictionary<long, Contact> contacts = new Dictionary<long, Contact>();
 		static readonly Dictionary<long, List<Collider2D>> grid = new Dictionary<long, List<Collider2D>>();
@@ -126,6 +129,7 @@ namespace UnityEngine
 			keysDown.Clear();
 			pendingFire = fireDown = false;
 			pendingTap = null;
+			clickMethod = null;
 			mouseUpTarget = null;
 			pendingLevel = null;
 			frame = 0;
@@ -164,6 +168,14 @@ namespace UnityEngine
 			pendingFire = true;
 		}
 
+		/// <summary>What a UI button does: the method runs in the next frame's Update, as Unity's event system runs it.</summary>
+		public static void Click(MethodInfo method, object target, object[] args)
+		{
+			clickMethod = method;
+			clickTarget = target;
+			clickArgs = args;
+		}
+
 		/// <summary>A tap on a world point, taken at the next frame.</summary>
 		public static void Tap(float x, float y)
 		{
@@ -193,6 +205,12 @@ namespace UnityEngine
 				pendingTap = null;
 				if (mouseUpTarget != null)
 					SendMessage(mouseUpTarget, "OnMouseDown", null, null);
+			}
+			if (clickMethod != null)
+			{
+				MethodInfo click = clickMethod;
+				clickMethod = null;
+				Invoke(click, clickTarget, clickArgs);
 			}
 
 			int n = updaters.Count;
