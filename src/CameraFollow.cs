@@ -123,10 +123,12 @@ public class CameraFollow : MonoBehaviour
 	//spawn items via id
 	public void Spawn(){
 		// Item 2 takes the opposite of item 1's state before item 1 toggles, so both end up
-		// sharing the same new state.
-		GameObject.Find ("TextItemId2").SetActive(!GameObject.Find ("TextItemId1").activeSelf);
-		GameObject.Find ("TextItemId1").SetActive(!GameObject.Find ("TextItemId1").activeSelf);
-		GameObject.Find ("TextItemId").SetActive(!GameObject.Find ("TextItemId").activeSelf);
+		// sharing the same new state. Hidden labels are found under the canvas, where Find does
+		// not see them.
+		Transform canvas = GameObject.FindGameObjectWithTag ("Canvas").transform;
+		canvas.FindChild ("TextItemId2").gameObject.SetActive(!canvas.FindChild ("TextItemId1").gameObject.activeSelf);
+		canvas.FindChild ("TextItemId1").gameObject.SetActive(!canvas.FindChild ("TextItemId1").gameObject.activeSelf);
+		canvas.FindChild ("TextItemId").gameObject.SetActive(!canvas.FindChild ("TextItemId").gameObject.activeSelf);
 	}
 
 	public void SpawnId(InputField id){

@@ -51,4 +51,10 @@ public class NPC : MonoBehaviour
     {
         moveText.gameObject.SetActive(true);
     }
+
+    // The price label lives on the canvas and not under this object, so it goes here.
+    void OnDestroy()
+    {
+        Destroy(moveText);
+    }
 }

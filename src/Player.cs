@@ -139,6 +139,17 @@ public class Player : MovingObject {
 		windowScore.transform.FindChild ("FloorText").GetComponent<Text> ().text = "Floor reached: 0";
 		windowScore.transform.FindChild ("ScoreText").GetComponent<Text> ().text = "Score: 0";
 
+        // The stored score is kills*100 divided by seconds, times floor, truncated. For example,
+        // 10 kills in 200 s on floor 3 gives 1000/200*3 = 15. It is saved before the count-up, so
+        // a scene loaded meanwhile keeps it.
+        int topScore = (int)(enemies * 100 / timeElap * floor);
+        // GetInt returns 0 when no TopScore has been saved yet, so any positive score is stored
+        // the first time.
+        if (topScore > PlayerPrefs.GetInt("TopScore"))
+        {
+            PlayerPrefs.SetInt("TopScore", topScore);
+        }
+
 		// Enemies count from 0 to enemiesKilled inclusive; the shown score is 100 per kill.
 		for (int i = 0; i <= enemies; i++) 
 		{
@@ -162,16 +173,6 @@ public class Player : MovingObject {
 			windowScore.transform.FindChild ("ScoreText").GetComponent<Text> ().text = "Score: " + (enemies * 100 / timeElap * i).ToString("0");
 			yield return new WaitForSeconds (0.05f);
 		}
-
-        // The stored score is kills*100 divided by seconds, times floor, truncated. For example,
-        // 10 kills in 200 s on floor 3 gives 1000/200*3 = 15.
-        int topScore = (int)(enemies * 100 / timeElap * floor);
-        // GetInt returns 0 when no TopScore has been saved yet, so any positive score is stored
-        // the first time.
-        if (topScore > PlayerPrefs.GetInt("TopScore"))
-        {
-            PlayerPrefs.SetInt("TopScore", topScore);
-        }
     }
 
     public void SetWindowTexts()
@@ -1727,27 +1728,29 @@ public class Player : MovingObject {
     }
     private void NextLevel()
     {
+        windowInfoLittle.SetActive(false);
         GameManager.instance.InitGame();
         animator.SetTrigger("playerBeam");
         arrowShield.SetActive(false);
-        windowInfoLittle.SetActive(false);
         isInitializing = false;
     }
 
     /// <summary>
-    /// Shop items charge their cost on contact. When gold is short, the whole pickup is skipped by
-    /// returning early. Gold is deducted before the item's own branch runs, whether or not that
-    /// branch then takes the item.
+    /// Shop items charge their cost on contact. When gold is short, or food or a shield charge
+    /// would not be taken at full health or shield, the whole pickup is skipped by returning early.
+    /// A bought item is no longer for sale and its label goes.
     /// </summary>
     private void OnTriggerEnter2D(Collider2D other)
     {
         if (other.GetComponent<ItemSell>() != null && other.GetComponent<ItemSell>().isSell)
         {
-            if(gold < other.GetComponent<ItemSell>().cost)
+            if(gold < other.GetComponent<ItemSell>().cost || other.tag == "Food" && hp >= hpMax || other.tag == "Shield" && shield >= shieldMax)
             {
                 return;
             }
             gold -= other.GetComponent<ItemSell>().cost;
+            other.GetComponent<ItemSell>().isSell = false;
+            other.GetComponent<ItemSell>().DisableHUD();
             GameManager.instance.FloatingText("-" + other.GetComponent<ItemSell>().cost, Color.yellow, transform.position);
         }
         if (other.tag == "Exit")

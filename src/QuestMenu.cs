@@ -102,6 +102,7 @@ public class QuestMenu : MonoBehaviour {
 	public void onMarketPurchase (PurchasableVirtualItem pvi, String payload, Dictionary<String, String> extra) {
 		if (pvi.ItemId == "surprisebox" && GameObject.FindObjectOfType<SystemInfo>() != null) {
 			GameObject.FindObjectOfType<SystemInfo>().boxes++;
+			boxCount.text = GameObject.FindObjectOfType<SystemInfo>().boxes+"";
 		} 
 	}
 	
@@ -162,9 +163,9 @@ public class QuestMenu : MonoBehaviour {
 	}
 	public void OpenBox(){
 		if(isWaitingForClick == 0){
-			isWaitingForClick = 1;
 			SystemInfo s = GameObject.FindObjectOfType<SystemInfo>();
 			if(s.boxes > 0){
+				isWaitingForClick = 1;
 				s.boxes--;
 				boxCount.text = s.boxes+"";
 				backAlpha.SetActive(true);

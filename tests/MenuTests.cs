@@ -137,6 +137,8 @@ public class MenuTests : GameTest
 		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
 		Do("call QuestMenu BuyBox");
 		Assert.Equal(1, info.boxes);
+		info.boxes = 0;
+		Do("call QuestMenu OpenBox");
 		try
 		{
 			Market.AnswerPaidInTest(true);
@@ -146,7 +148,11 @@ public class MenuTests : GameTest
 		{
 			Market.AnswerPaidInTest(false);
 		}
-		Assert.Equal(2, info.boxes);
+		Assert.Equal(1, info.boxes);
+		Assert.Contains("BoxCount: 1", Look());
+		Do("call QuestMenu OpenBox", "wait 1", "fire");
+		Assert.Contains("New Item!", Look());
+		Assert.Equal(0, info.boxes);
 	}
 
 	[Fact]

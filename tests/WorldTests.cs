@@ -30,6 +30,20 @@ public class WorldTests : GameTest
 		Assert.Equal(15, p.gold);
 		Assert.Contains(MiscItems.Compass, p.items);
 
+		// Food is charged only when taken, and a bought item's label goes.
+		ItemSell food = Place(Board.hpTiles[1], -1, 0).GetComponent<ItemSell>();
+		food.SetSell();
+		Tap(-1, 0);
+		Assert.Equal(15, p.gold);
+		Assert.True(food.gameObject.activeSelf);
+		p.OnHit(1);
+		Tap(1, 0);
+		Tap(-1, 0);
+		Assert.Equal(5, p.gold);
+		Assert.False(food.gameObject.activeSelf);
+		Do("call Player SkipTurn");
+		Assert.DoesNotContain("PriceText", Look());
+
 		p.items.Add(MiscItems.Sale);
 		ItemSell sword = Place(Item("Weapon_LongSword"), 0, 1).GetComponent<ItemSell>();
 		sword.SetSell();
@@ -110,20 +124,30 @@ public class WorldTests : GameTest
 		Assert.Equal(2, GameManager.instance.level);
 		Assert.Equal(ads + 1, Advertisement.ShowCount);
 		Assert.Contains("StageBossText: Level 2", Look());
+		Place(Board.gambles[1], 0, 1);
 
 		Do("call Main Camera Reload");
 		Do("call Main Camera Reload");
 		Assert.Equal(4, GameManager.instance.level);
 		Assert.Contains("StageBossText: Stage Boss", Look());
 		Assert.NotNull(GameManager.instance.enemies.Single().GetComponent<Boss>());
+		// No price label outlives its NPC or item.
+		Assert.Equal(GameManager.instance.npcs.Count + GameManager.instance.sellItems.Count, Engine.Objects.Count(o => o.name == "PriceText(Clone)"));
 
-		GameManager.instance.level = 7;
+		GameManager.instance.level = 6;
 		Do("call Main Camera Reload");
-		Assert.Contains("StageBossText: Game Completed", Look());
-		Assert.Contains("WindowInfoName: You win.", Look());
+		p.enemiesKilled = 100;
+		exit = Tagged("Exit")[0].transform.position;
+		p.SetPosition(exit - new Vector3(0, 1));
+		Do("key W", "wait 1");
+		string screen = Look();
+		Assert.Contains("StageBossText: Game Completed", screen);
+		Assert.Contains("WindowInfoName: You win.", screen);
+		Assert.Contains("WindowInfoName: Achievement Complete", screen);
 		Assert.True(Object.FindObjectOfType<SystemInfo>().quests[7].isComplete);
 		Do("wait 3");
 		Assert.Equal("Main", Engine.SceneName);
+		Assert.True(PlayerPrefs.GetInt("TopScore") > 0);
 	}
 
 	[Fact]
@@ -400,6 +424,8 @@ public class WorldTests : GameTest
 		Player p = StartRun();
 		Do("call Main Camera Spawn");
 		Assert.DoesNotContain("TextItemId", Look());
+		Do("call Main Camera Spawn");
+		Assert.Contains("TextItemId1: Spawn", Look());
 		Find("InputItemId").GetComponent<InputField>().text = "3";
 		Do("call Main Camera SpawnId InputItemId");
 		Assert.Equal(WeaponType.Shovel, p.weapon.GetComponent<Weapon>().type);
