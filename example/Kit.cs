@@ -257,9 +257,13 @@ namespace Example
 			});
 		}
 
+		// The types of the achievement items, in quest order.
+		static readonly MiscItems[] Achievements = { MiscItems.Relic, MiscItems.Astral, MiscItems.ExplosiveGold, MiscItems.Combo, MiscItems.Ankh2, MiscItems.Gambler, MiscItems.SaplingRed, MiscItems.Sacred, MiscItems.Aghanim };
+
 		/// <summary>
 		/// The item prefabs SystemInfo and the Play scene share: one per weapon type, boots, one per
-		/// ActiveItems value that UseItem handles, one per MiscItems value (potions apart).
+		/// ActiveItems value that UseItem handles, one per MiscItems value (potions and achievement
+		/// items apart).
 		/// </summary>
 		public static List<GameObject> Items()
 		{
@@ -290,7 +294,7 @@ namespace Example
 				items.Add(Active(actives[i], (ItemRarity)(i % 4), fire, playerTrap));
 			int n = 0;
 			foreach (MiscItems type in Enum.GetValues(typeof(MiscItems)))
-				if (type != MiscItems.Potion)
+				if (type != MiscItems.Potion && Array.IndexOf(Achievements, type) < 0)
 					items.Add(Misc(type, (ItemRarity)(n++ % 4)));
 			return items;
 		}
@@ -299,7 +303,7 @@ namespace Example
 		public static List<GameObject> AchievementItems()
 		{
 			List<GameObject> items = new List<GameObject>();
-			foreach (MiscItems type in new[] { MiscItems.Relic, MiscItems.Astral, MiscItems.ExplosiveGold, MiscItems.Combo, MiscItems.Ankh2, MiscItems.Gambler, MiscItems.SaplingRed, MiscItems.Sacred, MiscItems.Aghanim })
+			foreach (MiscItems type in Achievements)
 				items.Add(Misc(type, ItemRarity.Legendary));
 			return items;
 		}

@@ -31,7 +31,8 @@ namespace Example
 			uiMisc.AddComponent<Misc>();
 			uiMisc.AddComponent<ItemSelectDescription>();
 			uiMisc.AddComponent<UIMiscClick>();
-			uiMisc.AddComponent<ItemSell>();
+			// The bag's passive-item slot.
+			uiMisc.AddComponent<ItemSell>().type = ItemType.Passive;
 			Kit.Image("FuelImage", c, "Fuel", 60, 760);
 			Text foodText = Kit.Text("FoodText", c, "", 100, 760);
 			Kit.Image("GoldImage", c, "Gold", 60, 720);
@@ -390,7 +391,7 @@ namespace Example
 				board.secretWall = Blocker("SecretWall", "SecretWall");
 				board.chest = Blocker("Chest", "Chest");
 				board.chestGold = Blocker("ChestGold", "ChestGold");
-				board.tutorialItems = new List<GameObject> { Kit.Misc(MiscItems.Compass, ItemRarity.Common), Kit.Active(ActiveItems.DamageRoom, ItemRarity.Common, fire, null) };
+				board.tutorialItems = new List<GameObject> { Kit.Misc(MiscItems.Vision, ItemRarity.Common), Kit.Active(ActiveItems.Teleport, ItemRarity.Common, fire, null) };
 				board.tutorialText = Kit.Prefab("TutorialText", t =>
 				{
 					t.tag = "TutorialText";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -99,9 +100,10 @@ public abstract class GameTest : IDisposable
 		return e;
 	}
 
+	/// <summary>A chest item or an achievement item, by prefab name.</summary>
 	protected static GameObject Item(string name)
 	{
-		foreach (GameObject go in Board.items)
+		foreach (GameObject go in Board.items.Concat(Object.FindObjectOfType<SystemInfo>().itemsAchievements))
 			if (go.name == name)
 				return go;
 		throw new ArgumentException(name);

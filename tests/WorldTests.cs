@@ -348,12 +348,59 @@ public class WorldTests : GameTest
 		Assert.Contains("WindowInfoText: Enter the teleporter to advance to the next level.", Look());
 		Do("key W", "key D", "key D", "key W", "wait 1");
 		Assert.Equal("Tutorial2", Player.levelName);
-		for (int room = 3; room <= 6; room++)
-		{
-			Do("call Main Camera ReloadTutorial");
-			Assert.Equal("Tutorial" + room, Player.levelName);
-		}
-		Do("call Main Camera ReloadTutorial");
+
+		// Room 2: the dagger, its red area and the counter-attack.
+		Do("key W", "key W", "key W");
+		Assert.Contains("WindowInfoText: Tap the dagger to select it.", Look());
+		Do("key Space");
+		Assert.Contains("WindowInfoText: Tap the red area to attack.", Look());
+		Do("click 4 7");
+		Assert.Contains("WindowInfoText: Each shield increases your chance of blocking the counter-attack.", Look());
+		Do("key Space", "key Space", "key A", "key W", "key W", "key D", "key W", "wait 1");
+		Assert.Equal("Tutorial3", Player.levelName);
+
+		// Room 3: the bow, a kill and the arrow taken back.
+		Do("key W", "key W");
+		Assert.Contains("WindowInfoText: Tap the dagger and then the bow and arrow.", Look());
+		Do("key Space", "key Space");
+		Assert.Contains("WindowInfoText: Attack the enemy.", Look());
+		Do("click 4 8");
+		Assert.Contains("WindowInfoText: Pick up your arrow.", Look());
+		Do("wait 1", "key W", "key W");
+		Assert.Contains("WindowInfoText: You won't be counter-attacked if you attack with your bow.", Look());
+		Do("key W", "key W", "wait 1");
+		Assert.Equal("Tutorial4", Player.levelName);
+
+		// Room 4: the watch, a tap on the enemy and its counter-attack.
+		Do("call Player SkipTurn", "call Player SkipTurn");
+		Assert.Contains("WindowInfoText: Tap over the enemy to see its health and movement.", Look());
+		Do("call Player SkipTurn", "call Player SkipTurn", "call Player SkipTurn", "call Player SkipTurn", "click 4 5");
+		Assert.Contains("WindowInfoText: When the enemy is brighter, he will move/attack on the next turn.", Look());
+		Do("key W", "key Space", "click 4 5");
+		Assert.Contains("WindowInfoText: But it will counter-attack you even if he is on cooldown.", Look());
+		Do("wait 1", "key Space", "key Space", "key W", "key W", "key W", "key W", "key W", "key W", "wait 1");
+		Assert.Equal("Tutorial5", Player.levelName);
+
+		// Room 5: fuel widens the light, and enough of it opens the exit.
+		Do("key W");
+		Assert.Contains("WindowInfoText: Your vision range increases with fuel amount.", Look());
+		Do("key W", "key W", "key A", "key S", "key S", "key D", "key D", "key W");
+		Assert.Contains("WindowInfoText: You lose fuel by doing actions.", Look());
+		Do("key W", "key W", "key W", "key A", "key W", "wait 1");
+		Assert.Equal("Tutorial6", Player.levelName);
+
+		// Room 6: the chests, the bag, the item window and the active item past the wall.
+		Do("key A");
+		Assert.Contains("WindowInfoText: Open chests to find items.", Look());
+		Do("key W", "key W");
+		Assert.Contains("WindowInfoText: Open the inventory.", Look());
+		Do("key S", "call Player OpenPause");
+		Assert.Contains("WindowInfoText: Tap the item to view its description.", Look());
+		Do("call UIMisc(Clone) UIMiscClick.OnButton");
+		Assert.Contains("WindowInfoType: Common Passive Item", Look());
+		Do("call Player CloseWindowInfo", "call Player OpenPause", "key D", "key D", "key W", "key W");
+		Assert.Contains("WindowInfoText: Use the Active Item.", Look());
+		Do("key S", "call Player UseActive", "click 4 7", "wait 1", "key W", "key W", "wait 2");
 		Assert.Equal("Main", Engine.SceneName);
 	}
 
@@ -364,6 +411,8 @@ public class WorldTests : GameTest
 		PlayerPrefs.SetInt("Kill100", 249);
 		Player p = Arena();
 		SystemInfo info = Object.FindObjectOfType<SystemInfo>();
+		MiscItems relic = info.itemsAchievements[0].GetComponent<Misc>().type;
+		Assert.DoesNotContain(Board.itemPool, i => i.GetComponent<Misc>() != null && i.GetComponent<Misc>().type == relic);
 		Enemy e = PlaceEnemy(Board.enemyTiles1[0], 1, 0);
 		e.OnHit(5);
 		Assert.True(info.quests[0].isComplete);
