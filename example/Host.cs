@@ -14,7 +14,7 @@ namespace Example
 {
 	public static class Host
 	{
-		public const string Usage = "Commands: click X Y | key W|A|S|D|Space | fire | call NAME[#N] [COMPONENT.]METHOD [ARG] | wait SECONDS | look | quit";
+		public const string Usage = "Commands: click X Y | hold X Y | key W|A|S|D|Space | fire | call NAME[#N] [COMPONENT.]METHOD [ARG] | type NAME [TEXT] | wait SECONDS | look | quit";
 
 		/// <summary>Starts afresh at Main, Unity's first scene, with its own data folder and seed.</summary>
 		public static void Start(string dataFolder, int seed)
@@ -34,10 +34,15 @@ namespace Example
 				return null;
 			try
 			{
+				// A held tap is let go before the next command; OnMouseUp follows in the next frame.
+				Engine.Release();
 				switch (t[0])
 				{
 					case "click":
 						Engine.Tap(Number(t[1]), Number(t[2]));
+						break;
+					case "hold":
+						Engine.Hold(Number(t[1]), Number(t[2]));
 						break;
 					case "key":
 						Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), t[1], true));
@@ -50,6 +55,12 @@ namespace Example
 						if (error != null)
 							return error + "\n";
 						break;
+					case "type":
+						GameObject field = Find(t[1]);
+						if (field == null || field.GetComponent<InputField>() == null)
+							return "No active input field by that name.\n";
+						field.GetComponent<InputField>().text = string.Join(" ", t, 2, t.Length - 2);
+						break;
 					case "wait":
 						Engine.Run(Number(t[1]));
 						return null;
@@ -59,7 +70,7 @@ namespace Example
 						return "Unknown command. " + Usage + "\n";
 				}
 			}
-			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+			catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is InvalidCastException || e is OverflowException)
 			{
 				return "Could not read '" + line + "'. " + Usage + "\n";
 			}
@@ -158,9 +169,21 @@ namespace Example
 				sb.AppendLine("Health: " + Hearts(hp.hearts, hp.full, hp.half));
 				sb.AppendLine("Shield: " + Hearts(shield.hearts, shield.full, shield.half));
 			}
+			Arrow arrow = Object.FindObjectOfType<Arrow>();
+			if (arrow != null && arrow.enabledItem)
+				sb.AppendLine("Arrow: " + Compass(arrow.transform.rotation));
 			if (GameManager.instance != null && GameManager.instance.boardScript != null && GameManager.instance.boardScript.shadows != null)
 				Board(sb, GameManager.instance.boardScript);
 			return sb.ToString();
+		}
+
+		static readonly string[] Directions = { "east", "north-east", "north", "north-west", "west", "south-west", "south", "south-east" };
+
+		// The way the sprite's up side points: a turn about z of the up direction (north).
+		static string Compass(Quaternion rotation)
+		{
+			double degrees = 90 + 2 * Math.Atan2(rotation.z, rotation.w) * 180 / Math.PI;
+			return Directions[(((int)Math.Round(degrees / 45)) % 8 + 8) % 8];
 		}
 
 		static string Hearts(List<GameObject> hearts, Sprite full, Sprite half)

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Linq;
 using Example;
 using Soomla.Store;
@@ -85,25 +87,38 @@ public class MenuTests : GameTest
 	[Fact]
 	public void MusicChangesTrackAndEffectsFollowTheOptions()
 	{
-		StartAtMain();
-		SoundManager sound = Object.FindObjectOfType<SoundManager>();
-		AudioClip first = sound.musicSource.clip;
-		Assert.True(sound.musicSource.isPlaying);
-		Do("wait " + (first.length + 1));
-		Assert.NotSame(first, sound.musicSource.clip);
-		Assert.True(sound.musicSource.isPlaying);
+		// What the host prints is what a player hears.
+		StringWriter heard = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(heard);
+		try
+		{
+			StartAtMain();
+			SoundManager sound = Object.FindObjectOfType<SoundManager>();
+			AudioClip first = sound.musicSource.clip;
+			Assert.True(sound.musicSource.isPlaying);
+			Assert.Contains("[sound] " + first.name + " (pitch 1.00)", heard.ToString());
+			Do("wait " + (first.length + 1));
+			Assert.NotSame(first, sound.musicSource.clip);
+			Assert.True(sound.musicSource.isPlaying);
 
-		AudioClip hit = Kit.Clip("Hit");
-		sound.RandomizeSfx(hit);
-		Assert.Same(hit, sound.efxSource.clip);
-		Assert.InRange(sound.efxSource.pitch, sound.lowPitchRange, sound.highPitchRange);
+			AudioClip hit = Kit.Clip("Hit");
+			sound.RandomizeSfx(hit);
+			Assert.Same(hit, sound.efxSource.clip);
+			Assert.InRange(sound.efxSource.pitch, sound.lowPitchRange, sound.highPitchRange);
+			Assert.Contains("[sound] Hit (pitch ", heard.ToString());
 
-		Do("call Menu LoadOptions", "call Options SwapSFX", "call Options SwapMusic");
-		sound.efxSource.Stop();
-		sound.RandomizeSfx(Kit.Clip("Other"));
-		Assert.False(sound.efxSource.isPlaying);
-		Do("wait 30");
-		Assert.False(sound.musicSource.isPlaying);
+			Do("call Menu LoadOptions", "call Options SwapSFX", "call Options SwapMusic");
+			Assert.Contains("[sound] " + sound.musicSource.clip.name + " stopped", heard.ToString());
+			sound.RandomizeSfx(Kit.Clip("Other"));
+			Assert.DoesNotContain("[sound] Other", heard.ToString());
+			Do("wait 30");
+			Assert.False(sound.musicSource.isPlaying);
+		}
+		finally
+		{
+			Console.SetOut(console);
+		}
 	}
 
 	[Fact]

@@ -34,6 +34,9 @@ public class RunTests : GameTest
 		Tap(1, 0);
 		Assert.True(arrow.enabledItem);
 		Assert.Equal(Tagged("Exit")[0].transform, arrow.exit);
+		Player.SetPosition(arrow.exit.position + new Vector3(-3, -3));
+		Do("wait 1");
+		Assert.Contains("Arrow: north-east", Look());
 
 		Do("call Main Camera Reload");
 		Assert.Equal(2, GameManager.instance.level);

@@ -288,10 +288,9 @@ public class WorldTests : GameTest
 
 		GameObject floorItem = Place(Item("Misc_Relic"), -2, 0);
 		Vector3 at = floorItem.transform.position;
-		Engine.Tap(at.x, at.y);
-		Engine.Step();
+		Do("hold " + at.x + " " + at.y);
 		Assert.Contains("WindowInfoName: Relic", Look());
-		Engine.Step();
+		Do("wait 1");
 		Assert.DoesNotContain("WindowInfoName: Relic", Look());
 	}
 
@@ -475,9 +474,10 @@ public class WorldTests : GameTest
 		Assert.DoesNotContain("TextItemId", Look());
 		Do("call Main Camera Spawn");
 		Assert.Contains("TextItemId1: Spawn", Look());
-		Find("InputItemId").GetComponent<InputField>().text = "3";
-		Do("call Main Camera SpawnId InputItemId");
+		Do("type InputItemId 3", "call Main Camera SpawnId InputItemId");
 		Assert.Equal(WeaponType.Shovel, p.weapon.GetComponent<Weapon>().type);
+		Do("type InputItemId", "call Main Camera SpawnId InputItemId");
+		Assert.StartsWith("FormatException", Engine.Errors.Single());
 
 		Do("call Main Camera CameraDistance");
 		Assert.Equal(20f, Camera.main.orthographicSize);

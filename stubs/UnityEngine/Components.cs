@@ -3,6 +3,7 @@
 // only the members the game's scripts call.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -91,13 +92,18 @@ namespace UnityEngine
 		/// <summary>True for the clip's length after Play, in real time.</summary>
 		public bool isPlaying { get { return clip != null && Engine.realTime < playingUntil; } }
 
+		/// <summary>Prints one line for each clip started, as the host's way to hear it.</summary>
 		public void Play()
 		{
 			playingUntil = clip == null ? -1f : Engine.realTime + clip.length;
+			if (clip != null)
+				Console.WriteLine("[sound] " + clip.name + " (pitch " + pitch.ToString("0.00", CultureInfo.InvariantCulture) + ")");
 		}
 
 		public void Stop()
 		{
+			if (isPlaying)
+				Console.WriteLine("[sound] " + clip.name + " stopped");
 			playingUntil = -1f;
 		}
 	}

@@ -72,6 +72,7 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
 		static bool pendingFire;
 		static Vector2? pendingTap;
+		static bool holding;
 		static MethodInfo clickMethod;
 		static object clickTarget;
 		static object[] clickArgs;
@@ -129,6 +130,7 @@ namespace UnityEngine
 			keysDown.Clear();
 			pendingFire = fireDown = false;
 			pendingTap = null;
+			holding = false;
 			clickMethod = null;
 			mouseUpTarget = null;
 			pendingLevel = null;
@@ -182,6 +184,18 @@ namespace UnityEngine
 			pendingTap = new Vector2(x, y);
 		}
 
+		/// <summary>A tap that stays down until Release; OnMouseUp follows in the frame after that.</summary>
+		public static void Hold(float x, float y)
+		{
+			Tap(x, y);
+			holding = true;
+		}
+
+		public static void Release()
+		{
+			holding = false;
+		}
+
 		public static void Step()
 		{
 			frame++;
@@ -195,9 +209,11 @@ namespace UnityEngine
 			pendingFire = false;
 
 			RunStarts();
-			if (mouseUpTarget != null)
+			if (mouseUpTarget != null && !holding)
+			{
 				SendMessage(mouseUpTarget, "OnMouseUp", null, null);
-			mouseUpTarget = null;
+				mouseUpTarget = null;
+			}
 			if (pendingTap.HasValue)
 			{
 				fireDown = true;
