@@ -170,7 +170,10 @@ namespace UnityEngine
 			pendingFire = true;
 		}
 
-		/// <summary>What a UI button does: the method runs in the next frame's Update, as Unity's event system runs it.</summary>
+		/// <summary>
+		/// What a UI button does: the method runs in the next frame's Update, as Unity's event system
+		/// runs it.
+		/// </summary>
 		public static void Click(MethodInfo method, object target, object[] args)
 		{
 			clickMethod = method;
