@@ -347,8 +347,8 @@ public partial class BoardManager : MonoBehaviour
 			lit [i] = new bool[rows];
 		}
 		// Without Vision, any non-zero map cell (wall, outer wall or secret wall) blocks sight.
-		// With Vision, only cells outside the board block it, or in Tutorial6 anything outside the
-		// x 1..7, y 1..9 area.
+		// With Vision, only the board's outer ring blocks it, or in Tutorial6 anything outside the
+		// x 1..7, y 1..9 area. A blocking cell is lit itself, so it must lie on the board.
 		if (!UnityEngine.Object.FindObjectOfType<Player> ().HasMiscItem (MiscItems.Vision)) {
 			ShadowCaster.ComputeFieldOfViewWithShadowCasting ((int)pos.x, (int)pos.y, range,
 				(int x1, int y1) => GetMapa (x1, y1) > 0,
@@ -364,7 +364,7 @@ public partial class BoardManager : MonoBehaviour
 		}
 		else {
 			ShadowCaster.ComputeFieldOfViewWithShadowCasting ((int)pos.x, (int)pos.y, range,
-				(int x1, int y1) => !((x1 > 0 && y1 > 0 && x1 < columns && y1 < rows)),
+				(int x1, int y1) => !((x1 > 0 && y1 > 0 && x1 < columns - 1 && y1 < rows - 1)),
 				(x2, y2) => {
 					lit [x2] [y2] = true;
 				});

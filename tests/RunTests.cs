@@ -67,6 +67,10 @@ public class RunTests : GameTest
 		p.lampFuel = 100;
 		Board.ComputeShadows();
 		Assert.NotEqual(0, Board.shadowMap[4][6]);
+		// Vision lights up to the board's edge and no further.
+		p.SetPosition(new Vector3(Board.columns - 2, Board.rows - 2));
+		Assert.NotEqual(0, Board.shadowMap[Board.columns - 1][Board.rows - 2]);
+		p.SetPosition(new Vector3(4, 3));
 
 		Do("call Main Camera RemoveShadows");
 		Assert.Equal(0f, Board.shadows[9][8].GetComponent<SpriteRenderer>().color.a);
