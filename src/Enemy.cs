@@ -872,7 +872,8 @@ public class Enemy : MovingObject
     
                 if (FindObjectOfType<Player>().HasMiscItem(MiscItems.ArrowExplode))
                 {
-                    foreach (Enemy e in GameManager.instance.enemies)
+                    // A copy, since a splash kill leaves the list.
+                    foreach (Enemy e in GameManager.instance.enemies.ToArray())
                     {
                         if (e.transform.position.x >= transform.position.x - 1 && e.transform.position.x <= transform.position.x + 1 && e.transform.position.y >= transform.position.y - 1 && e.transform.position.y <= transform.position.y + 1)
                         {

@@ -308,10 +308,13 @@ public class RuleTests : GameTest
 		p.items.Add(MiscItems.ArrowExplode);
 		p.items.Add(MiscItems.KillingBlow);
 		Enemy target = PlaceEnemy(Board.enemyTiles1[0], -2, 0);
+		Enemy weak = PlaceEnemy(Board.enemyTiles1[0], -1, 1);
+		weak.OnHit(0.5f);
 		Enemy neighbour = PlaceEnemy(Board.enemyTiles1[1], -2, -1);
 		Do("key Space", "key Space");
 		Tap(-2, 0);
 		Assert.True(target == null);
+		Assert.True(weak == null);
 		Assert.Equal(1.5f, neighbour.GetHP());
 		Assert.Equal(1, p.bullets);
 	}
