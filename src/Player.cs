@@ -1065,9 +1065,9 @@ public class Player : MovingObject {
 				Application.LoadLevel ("Main");
 			}
 		}
-		// Keyboard actions apply only during the player's turn. Each key clicks every range marker
-		// on that side, so with several markers in one direction several clicks fire, but all but
-		// the first are rejected once EndTurn clears playersTurn.
+		// Keyboard actions apply only during the player's turn. Each key clicks the first range
+		// marker on that side: a move ends the turn only when it finishes, so a second click on
+		// that side would act again in the same turn.
 		if (!GameManager.instance.playersTurn) {
 			return;
 		}
@@ -1076,6 +1076,7 @@ public class Player : MovingObject {
 			for (int i = 0; i < weaponRange.Length; i++) {
 				if (weaponRange [i] != null && weaponRange [i].transform.position.y > transform.position.y) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
+					break;
 				}
 			}
 		}
@@ -1083,6 +1084,7 @@ public class Player : MovingObject {
 			for (int i = 0; i < weaponRange.Length; i++) {
 				if (weaponRange [i] != null && weaponRange [i].transform.position.x < transform.position.x) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
+					break;
 				}
 			}
 		}
@@ -1090,6 +1092,7 @@ public class Player : MovingObject {
 			for (int i = 0; i < weaponRange.Length; i++) {
 				if (weaponRange [i] != null && weaponRange [i].transform.position.y < transform.position.y) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
+					break;
 				}
 			}
 		}
@@ -1097,6 +1100,7 @@ public class Player : MovingObject {
 			for (int i = 0; i < weaponRange.Length; i++) {
 				if (weaponRange [i] != null && weaponRange [i].transform.position.x > transform.position.x) {
 					ClickOnSelect (weaponRange [i], weaponRange [i].GetComponent<Select> ().type);
+					break;
 				}
 			}
 		}

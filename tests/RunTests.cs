@@ -97,6 +97,10 @@ public class RunTests : GameTest
 		Tap(-2, 0, 2);
 		Assert.Equal(start - new Vector3(2, 0), p.transform.position);
 		Assert.Equal(97, p.lampFuel);
+		// A key takes the first marker on its side: one step, one turn.
+		Do("key D", "wait 1");
+		Assert.Equal(start - new Vector3(1, 0), p.transform.position);
+		Assert.Equal(96, p.lampFuel);
 
 		p.items.Add(MiscItems.GroundTime);
 		Tap(1, 0);
