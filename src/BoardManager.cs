@@ -1009,9 +1009,10 @@ public partial class BoardManager : MonoBehaviour
 			Rect r = salas [i];
 			PlaceEnemies (r, i == j2 ? true : false, (UnityEngine.Random.Range (0, 100) > 50 ? true : false));
 		}
-		// Enemies spawned at the exit prefab's position are killed at once.
-		foreach (var item in GameManager.instance.enemies) {
-			if (item.transform.position == exit.transform.position) {
+		// Enemies spawned at the exit are killed at once. They join GameManager.enemies only in
+		// their Start, so this floor's are found on the board.
+		foreach (var item in FindObjectsOfType<Enemy> ()) {
+			if (item.transform.parent == boardHolder && item.transform.position == go.transform.position) {
 				item.OnHit (1000, DamageType.Physical);
 			}
 		}

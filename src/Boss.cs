@@ -55,16 +55,16 @@ public class Boss : MonoBehaviour{
 			// n stays null when every side is blocked, and nothing spawns that turn.
 			GameObject n = null;
 			if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(0,1))){
-				n = Instantiate(go, transform.position+new Vector3(0,1), Quaternion.identity) as GameObject;
+				n = GameManager.instance.boardScript.InstantiateBoard(go, transform.position+new Vector3(0,1));
 			}
 			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(0,-1))){
-				n = Instantiate(go, transform.position+new Vector3(0,-1), Quaternion.identity) as GameObject;
+				n = GameManager.instance.boardScript.InstantiateBoard(go, transform.position+new Vector3(0,-1));
 			}
 			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(-1,0))){
-				n = Instantiate(go, transform.position+new Vector3(-1,0), Quaternion.identity) as GameObject;
+				n = GameManager.instance.boardScript.InstantiateBoard(go, transform.position+new Vector3(-1,0));
 			}
 			else if(!GetComponent<Enemy>().AttemptClickAny(new Vector3(1,0))){
-				n = Instantiate(go, transform.position+new Vector3(1,0), Quaternion.identity) as GameObject;
+				n = GameManager.instance.boardScript.InstantiateBoard(go, transform.position+new Vector3(1,0));
 			}
 			if(n != null)
 				n.GetComponent<Enemy>().SetNormalEnemy();

@@ -767,8 +767,8 @@ public class Enemy : MovingObject
 
             FindObjectOfType<Player>().SetTutorialTrigger("Kill");
 
-            // Up to two stuck arrows are dropped. After the first is unparented, the next one
-            // becomes child 0.
+            // Up to two stuck arrows are dropped onto the enemy's floor. After the first leaves, the
+            // next one becomes child 0.
             if (hasArrow && transform.childCount > 0)
             {
                 transform.GetChild(0).GetComponent<Bullet>().SetArrow();
@@ -778,7 +778,7 @@ public class Enemy : MovingObject
                     FindObjectOfType<Player>().PickUpArrow(transform.GetChild(0).gameObject);
                 }
 
-                transform.GetChild(0).transform.parent = null;
+                transform.GetChild(0).transform.parent = transform.parent;
 
                 if (transform.childCount > 0)
                 {
@@ -789,7 +789,7 @@ public class Enemy : MovingObject
                         FindObjectOfType<Player>().PickUpArrow(transform.GetChild(0).gameObject);
                     }
 
-                    transform.GetChild(0).transform.parent = null;
+                    transform.GetChild(0).transform.parent = transform.parent;
                 }
             }
 
@@ -802,14 +802,14 @@ public class Enemy : MovingObject
             if (GetComponent<Boss>() != null)
                 GameManager.instance.boardScript.PlaceItemInChest(transform.position - new Vector3(0,0), false);
             else if (type == EliteType.Fast)
-                Instantiate(GameManager.instance.boardScript.GetFuel(), transform.position, Quaternion.identity);
+                GameManager.instance.boardScript.InstantiateBoard(GameManager.instance.boardScript.GetFuel(), transform.position);
             else if (type == EliteType.Tank)
-                Instantiate(GameManager.instance.boardScript.GetHP(), transform.position, Quaternion.identity);
+                GameManager.instance.boardScript.InstantiateBoard(GameManager.instance.boardScript.GetHP(), transform.position);
             else if (type == EliteType.Retaliate)
-                Instantiate(GameManager.instance.boardScript.GetResourceWithGold(), transform.position, Quaternion.identity);
+                GameManager.instance.boardScript.InstantiateBoard(GameManager.instance.boardScript.GetResourceWithGold(), transform.position);
             else
             {
-                GameObject g = Instantiate(GameManager.instance.gold, transform.position, Quaternion.identity) as GameObject;
+                GameObject g = GameManager.instance.boardScript.InstantiateBoard(GameManager.instance.gold, transform.position);
                 g.GetComponent<Gold>().SetQt(CalculateGold());
             }
 

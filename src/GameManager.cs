@@ -322,10 +322,11 @@ public class GameManager : MonoBehaviour {
 		instance.iterations = 0;
 		enemiesMoving = true;
 
-		for (int i = 0; i < enemies.Count; i++) {
+		// A copy, since an enemy the poison kills leaves the list.
+		foreach (Enemy e in enemies.ToArray()) {
 			// Only enemies that have seen the player move.
-			if(enemies[i].sawPlayer){
-				enemies[i].MoveEnemy();
+			if(e.sawPlayer){
+				e.MoveEnemy();
 			}
 		}
 		//Move dos fogos

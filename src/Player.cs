@@ -37,6 +37,8 @@ public class Player : MovingObject {
     public Sprite achievementSprite;
     private int tool = 0;
     private bool isInitializing = true;
+    // Every object the intro scan makes, so skipping the intro can remove them.
+    private List<GameObject> scanObjects = new List<GameObject>();
     private int goldCollected = 0;
     public int enemiesKilled = 0;
     private float timeElap = 0;
@@ -487,12 +489,16 @@ public class Player : MovingObject {
             for (int i = -cont; i <= cont; i++)
             {
                 GameObject obj = Instantiate(GameManager.instance.boardScript.shadowObject, transform.position + new Vector3(i, -cont), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 lista.Add(obj);
                 obj = Instantiate(GameManager.instance.boardScript.shadowObject, transform.position + new Vector3(i, cont), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 lista.Add(obj);
                 obj = Instantiate(GameManager.instance.boardScript.shadowObject, transform.position + new Vector3(-cont, i), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 lista.Add(obj);
                 obj = Instantiate(GameManager.instance.boardScript.shadowObject, transform.position + new Vector3(cont, i), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 lista.Add(obj);
             }
         }
@@ -540,38 +546,46 @@ public class Player : MovingObject {
             for (int i = -cont; i <= cont; i++)
             {
                 GameObject obj = Instantiate(selectObj, transform.position + new Vector3(i, -cont), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 obj.GetComponent<SpriteRenderer>().color = Color.red;
                 StartCoroutine(FadeOutObject(obj));
                 if (AttemptClickAny(new Vector3(i, -cont)) != null)
                 {
                     obj = Instantiate(selectObj, transform.position + new Vector3(i, -cont), Quaternion.identity) as GameObject;
+                    scanObjects.Add(obj);
                     obj.GetComponent<SpriteRenderer>().color = Color.blue;
                     StartCoroutine(FadeOutObject(obj));
                 }
                 obj = Instantiate(selectObj, transform.position + new Vector3(i, cont), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 obj.GetComponent<SpriteRenderer>().color = Color.red;
                 StartCoroutine(FadeOutObject(obj));
                 if (AttemptClickAny(new Vector3(i, cont)) != null)
                 {
                     obj = Instantiate(selectObj, transform.position + new Vector3(i, cont), Quaternion.identity) as GameObject;
+                    scanObjects.Add(obj);
                     obj.GetComponent<SpriteRenderer>().color = Color.blue;
                     StartCoroutine(FadeOutObject(obj));
                 }
                 obj = Instantiate(selectObj, transform.position + new Vector3(-cont, i), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 obj.GetComponent<SpriteRenderer>().color = Color.red;
                 StartCoroutine(FadeOutObject(obj));
                 if (AttemptClickAny(new Vector3(-cont, i)) != null)
                 {
                     obj = Instantiate(selectObj, transform.position + new Vector3(-cont, i), Quaternion.identity) as GameObject;
+                    scanObjects.Add(obj);
                     obj.GetComponent<SpriteRenderer>().color = Color.blue;
                     StartCoroutine(FadeOutObject(obj));
                 }
                 obj = Instantiate(selectObj, transform.position + new Vector3(cont, i), Quaternion.identity) as GameObject;
+                scanObjects.Add(obj);
                 obj.GetComponent<SpriteRenderer>().color = Color.red;
                 StartCoroutine(FadeOutObject(obj));
                 if (AttemptClickAny(new Vector3(cont, i)) != null)
                 {
                     obj = Instantiate(selectObj, transform.position + new Vector3(cont, i), Quaternion.identity) as GameObject;
+                    scanObjects.Add(obj);
                     obj.GetComponent<SpriteRenderer>().color = Color.blue;
                     StartCoroutine(FadeOutObject(obj));
                 }
@@ -797,11 +811,16 @@ public class Player : MovingObject {
 
 	/// <summary>
 	/// Skips the intro. StopAllCoroutines also stops the tutorial pulse and the fuel drain
-	/// coroutine, then snaps the HUD to its final full values and lets the player act.
+	/// coroutine, so the scan's tiles and markers are removed here. It then snaps the HUD to its
+	/// final full values and lets the player act.
 	/// </summary>
 	public void StopAnimations()
     {
 		base.StopAllCoroutines ();
+		foreach (GameObject g in scanObjects)
+			Destroy (g);
+		// The scan would have faded the player's markers in; they are rebuilt shown.
+		SetRange ();
 		isInitializing = false;
 		hp = hpMax;
 		GetComponent<HealthBar> ().UpdateHP (hp);
@@ -1480,8 +1499,7 @@ public class Player : MovingObject {
     /// </summary>
     protected void Shoot(int xDir, int yDir)
     {
-        var exp = Instantiate<GameObject>(bullet);
-        exp.transform.position = transform.position;
+        var exp = GameManager.instance.boardScript.InstantiateBoard(bullet, transform.position);
         exp.GetComponent<Bullet>().isFlying = true;
         StartCoroutine(SmoothMovement(new Vector3(transform.position.x + xDir, transform.position.y + yDir), exp));
         Vector3 dire = new Vector3(transform.position.x + xDir, transform.position.y + yDir) - transform.position;
@@ -1647,8 +1665,9 @@ public class Player : MovingObject {
                     if (AttemptClickAny(new Vector3(i, j)) == null)
                     {
                         Vector3 posP = new Vector3(i, j) + transform.position;
-                        // Cells at x or y 0 are excluded, along with negative ones.
-                        if (posP.x > 0 && posP.y > 0)
+                        // Cells at x or y 0 are excluded, along with negative ones, and so is any
+                        // cell the board map does not leave open, such as rock in the dark.
+                        if (posP.x > 0 && posP.y > 0 && GameManager.instance.boardScript.GetMapa((int)posP.x, (int)posP.y) == 0)
                         {
                             GameObject hold2 = Instantiate(selectObj, posP, Quaternion.identity) as GameObject;
                             hold2.GetComponent<Select>().SetType(SelectType.Interact);
@@ -1756,12 +1775,15 @@ public class Player : MovingObject {
             other.GetComponent<ItemSell>().isSell = false;
             other.GetComponent<ItemSell>().DisableHUD();
             GameManager.instance.FloatingText("-" + other.GetComponent<ItemSell>().cost, Color.yellow, transform.position);
+            UpdateTexts();
         }
         if (other.tag == "Exit")
         {
 			// The exit is disabled at once so the trigger can't fire twice during the one-second
 			// beam-out before NextLevel.
 			other.gameObject.SetActive(false);
+			// Input waits for NextLevel, as on the interact path to the exit.
+			isInitializing = true;
 			Invoke ("NextLevel", 1f);
 			animator.SetTrigger("playerBeamBackwards");
         }

@@ -56,7 +56,7 @@ public class RuleTests : GameTest
 	}
 
 	[Fact]
-	public void SideRoomsStayOnTheBoardAndOnlyTheGoldRoomIsSecret()
+	public void SideRoomsStayOnTheBoardOnlyTheGoldRoomIsSecretAndNoEnemyStartsOnTheExit()
 	{
 		StartRun(7);
 		for (int floor = 0; floor < 25; floor++)
@@ -69,6 +69,8 @@ public class RuleTests : GameTest
 			Assert.All(Tagged("Chest").Concat(Object.FindObjectsOfType<NPC>().Select(n => n.gameObject)),
 				g => Assert.Contains(((int)g.transform.position.x, (int)g.transform.position.y), open));
 			Assert.Equal(9, secret.Count(c => !open.Contains(c) && Board.GetMapa(c.Item1, c.Item2) == 0));
+			Vector3 exit = Engine.Objects.Single(g => g.tag == "Exit").transform.position;
+			Assert.DoesNotContain(Object.FindObjectsOfType<Enemy>(), e => e.transform.position == exit);
 		}
 	}
 
@@ -385,6 +387,17 @@ public class RuleTests : GameTest
 		Do("call Player UseActive", "call Player SkipTurn", "call Player SkipTurn", "wait 1");
 		Assert.True(GameManager.instance.enemies.Count < enemies);
 		Assert.True(GameManager.instance.playersTurn);
+
+		// The enemy after a poison kill still acts in that turn.
+		Enemy first = PlaceEnemy(Board.enemyTiles1[0], -1, -1), next = PlaceEnemy(Board.enemyTiles1[0], 1, 1);
+		first.OnHit(first.GetHP() - 0.5f);
+		first.Poison(1);
+		next.Poison(1);
+		first.sawPlayer = next.sawPlayer = true;
+		float hp = next.GetHP();
+		Do("call Player SkipTurn");
+		Assert.True(first == null);
+		Assert.Equal(hp - 0.5f, next.GetHP());
 	}
 
 	[Fact]

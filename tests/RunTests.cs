@@ -168,6 +168,15 @@ public class RunTests : GameTest
 		Do("wait 1");
 		Assert.True(hunted == null);
 		Assert.Equal(1, info.quests[1].qtAtual);
+
+		// Arrows, dropped or missed, go with their floor.
+		p.bullets = 1;
+		Do("key Space", "key Space");
+		Tap(2, 0);
+		GameObject[] arrows = Tagged("Projectile").ToArray();
+		Assert.Equal(2, arrows.Length);
+		Do("call Main Camera Reload");
+		Assert.All(arrows, a => Assert.True(a == null));
 	}
 
 	[Fact]

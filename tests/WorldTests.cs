@@ -40,6 +40,7 @@ public class WorldTests : GameTest
 		Tap(1, 0);
 		Tap(-1, 0);
 		Assert.Equal(5, p.gold);
+		Assert.Contains("GoldText: x5", Look());
 		Assert.False(food.gameObject.activeSelf);
 		Do("call Player SkipTurn");
 		Assert.DoesNotContain("PriceText", Look());
@@ -118,10 +119,23 @@ public class WorldTests : GameTest
 	{
 		Player p = StartRun();
 		int ads = Advertisement.ShowCount;
+		Enemy slain = PlaceEnemy(Board.enemyTiles1[0], 0, -2);
+		Vector3 at = slain.transform.position;
+		slain.OnHit(10);
+		Engine.Step();
+		GameObject drop = Tagged("Gold").Single(g => g.transform.position == at);
 		Vector3 exit = Tagged("Exit")[0].transform.position;
 		p.SetPosition(exit - new Vector3(0, 1));
-		Do("key W", "wait 1");
+		// A key during the beam-out does nothing.
+		Engine.PressKey(KeyCode.W);
+		Engine.Run(0.5f);
+		Engine.PressKey(KeyCode.D);
+		Engine.Run(0.2f);
+		Assert.Equal(exit, p.transform.position);
+		Do("wait 1");
 		Assert.Equal(2, GameManager.instance.level);
+		// What the last floor's enemies dropped went with it.
+		Assert.True(drop == null);
 		Assert.Equal(ads + 1, Advertisement.ShowCount);
 		Assert.Contains("StageBossText: Level 2", Look());
 		Place(Board.gambles[1], 0, 1);
@@ -174,6 +188,8 @@ public class WorldTests : GameTest
 		Board.bossTiles = new System.Collections.Generic.List<GameObject> { fireBoss };
 		Do("call Main Camera ReloadBoss");
 		Enemy boss = GameManager.instance.enemies.Single();
+		// The spawned enemies went with their floor.
+		Assert.Single(Object.FindObjectsOfType<Enemy>());
 		for (int i = 0; i < 6 && GameManager.instance.fires.Count == 0; i++)
 			Do("call Player SkipTurn");
 		Assert.Equal(4, GameManager.instance.fires.Count);
@@ -248,6 +264,8 @@ public class WorldTests : GameTest
 		Do("call Player UseActive");
 		ActiveItem teleport = p.activeItem.GetComponent<ActiveItem>();
 		Assert.Equal(4, teleport.CDAtual);
+		// Teleport markers lie only on open tiles, none on rock in the dark.
+		Assert.All(p.weaponRange, m => Assert.Equal(0, Board.GetMapa((int)m.transform.position.x, (int)m.transform.position.y)));
 		GameObject far = p.weaponRange.First(m => m != null && m.transform.position.x == p.transform.position.x + 3);
 		Engine.Tap(far.transform.position.x, far.transform.position.y);
 		Engine.Run(2);
@@ -445,6 +463,9 @@ public class WorldTests : GameTest
 		Do("call Player StopAnimations");
 		Assert.Contains("Health: full full full", Look());
 		Assert.Equal(100, p.lampFuel);
+		// Nothing of the scan is left, and the player's own markers show.
+		Assert.DoesNotContain(Engine.Objects, g => g.name == Board.shadowObject.name + "(Clone)" && g.transform.parent == null);
+		Assert.All(p.weaponRange.Where(m => m != null), m => Assert.True(m.GetComponent<SpriteRenderer>().color.a > 0));
 
 		p.SwapGameMode();
 		Do("wait 3");
