@@ -194,7 +194,7 @@ public class ActiveItem : MonoBehaviour
         }
         else if (type == ActiveItems.Trap)
         {
-            Instantiate(go, FindObjectOfType<Player>().transform.position, Quaternion.identity);
+            GameManager.instance.boardScript.InstantiateBoard(go, FindObjectOfType<Player>().transform.position);
         }
     }
 }

@@ -1275,7 +1275,7 @@ public class Player : MovingObject {
                 // when the base class actually started a move. It never drops one when gold is 0.
                 if (moving && HasMiscItem(MiscItems.ExplosiveGold) && gold > 0)
                 {
-                    Instantiate(goldLess, transform.position, Quaternion.identity);
+                    GameManager.instance.boardScript.InstantiateBoard(goldLess, transform.position);
                     AddGold(-1);
                 }
                 if (!stepFree)

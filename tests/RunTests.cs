@@ -169,14 +169,20 @@ public class RunTests : GameTest
 		Assert.True(hunted == null);
 		Assert.Equal(1, info.quests[1].qtAtual);
 
-		// Arrows, dropped or missed, go with their floor.
+		// Arrows, dropped or missed, the player's trap and ExplosiveGold's coin go with their floor.
 		p.bullets = 1;
 		Do("key Space", "key Space");
 		Tap(2, 0);
-		GameObject[] arrows = Tagged("Projectile").ToArray();
-		Assert.Equal(2, arrows.Length);
+		p.items.Add(MiscItems.ExplosiveGold);
+		p.AddGold(1);
+		Tap(-1, 0);
+		p.Equip(Object.Instantiate(Item("Active_Trap")));
+		Engine.Step();
+		Do("call Player UseActive");
+		GameObject[] left = Tagged("Projectile").Concat(Tagged("GoldExplode")).Concat(Tagged("Trap")).ToArray();
+		Assert.Equal(4, left.Length);
 		Do("call Main Camera Reload");
-		Assert.All(arrows, a => Assert.True(a == null));
+		Assert.All(left, a => Assert.True(a == null));
 	}
 
 	[Fact]
