@@ -129,6 +129,8 @@ namespace UnityEngine
 
 		public T GetComponent<T>()
 		{
+			if (destroyed)
+				throw new MissingReferenceException("The object of type 'GameObject' has been destroyed but you are still trying to access it.");
 			for (int i = 0; i < components.Count; i++)
 				if (components[i] is T found)
 					return found;
@@ -367,5 +369,13 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HideInInspector : Attribute
 	{
+	}
+
+	/// <summary>What Unity throws when a script reaches into a destroyed object.</summary>
+	public class MissingReferenceException : Exception
+	{
+		public MissingReferenceException(string message) : base(message)
+		{
+		}
 	}
 }
