@@ -151,7 +151,7 @@ public class ActiveItem : MonoBehaviour
         {
             //loop em inimigos dentro de cada lugar da arma do player
             Player player = FindObjectOfType<Player>();
-            // Slots with no range object keep the default Vector3.zero.
+            // Slots with no range object keep the default Vector3.zero and match no enemy.
             Vector3[] rangePositions = new Vector3[player.weaponRange.Length];
             for (int i = 0; i < player.weaponRange.Length; i++)
             {
@@ -173,7 +173,7 @@ public class ActiveItem : MonoBehaviour
                 {
                     // Exact float match on x and y only; z is ignored. An enemy matching several
                     // slots is hit once per match.
-                    if (enemy.transform.position.x == rangePositions[j].x)
+                    if (player.weaponRange[j] != null && enemy.transform.position.x == rangePositions[j].x)
                     {
                         if (enemy.transform.position.y == rangePositions[j].y)
                         {

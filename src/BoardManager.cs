@@ -1190,16 +1190,16 @@ public partial class BoardManager : MonoBehaviour
 			go = uncommonItens [UnityEngine.Random.Range (0, uncommonItens.Count)];
 			chanceItem -= 7;
 			uncommonC++;
-		} else {
+		} else if (commonItens.Count > 0) {
 			go = commonItens [UnityEngine.Random.Range (0, commonItens.Count)];
 			chanceItem -= 20;
 			commonC++;
 		}
-		if (isRare) {
+		if (isRare && rareItens.Count > 0) {
 			go = rareItens [UnityEngine.Random.Range (0, rareItens.Count)]; 
 		}
-		// Each chosen item leaves the pool, so no item drops twice on a run; an empty list for the
-		// chosen rarity cannot be drawn from.
+		// Each chosen item leaves the pool, so no item drops twice on a run. A rarity with nothing
+		// left keeps the pool item drawn first.
 		itemPool.Remove (go);
 		return go;
 	}

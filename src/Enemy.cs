@@ -61,7 +61,7 @@ public class Enemy : MovingObject
     /// </summary>
     public void DisableHUD()
     {
-        if (poison > 0 || corrosion > 0 || stun > 0)
+        if (poison > 0 || corrosion > 0 || stun > 0 || confusion > 0)
             return;
 
         if (!hasArrow)
@@ -262,12 +262,12 @@ public class Enemy : MovingObject
         if (movementSpeedA > 0)
         {
             Color c = modColor;
-            GetComponent<SpriteRenderer>().color = new Color(c.r / 2, c.g / 2, c.b / 2);
+            GetComponent<SpriteRenderer>().color = new Color(c.r / 2, c.g / 2, c.b / 2, c.a);
         }
         else
         {
             Color c = modColor;
-            GetComponent<SpriteRenderer>().color = new Color(c.r, c.g, c.b);
+            GetComponent<SpriteRenderer>().color = new Color(c.r, c.g, c.b, c.a);
         }
 
 
@@ -356,7 +356,7 @@ public class Enemy : MovingObject
                                 // stands between this enemy and the target.
                                 CanMove((int)target.transform.position.x - (int)transform.position.x, (int)target.transform.position.y - (int)transform.position.y, out raycast);
 
-                                if (raycast.transform.tag == target.tag || raycast.transform == null)
+                                if (raycast.transform == null || raycast.transform.tag == target.tag)
                                 {
                                     GameObject projectile = Instantiate(bullet);
                                     projectile.transform.position = transform.position;
@@ -562,7 +562,10 @@ public class Enemy : MovingObject
 
         SetMoveList();
         // Path nodes are used from the end of the list, so the last element is the next tile.
-        // OnFinishMoving removes it once the move is done.
+        // OnFinishMoving removes it once the move is done. With no path, as for a shadow with no
+        // other enemy to follow, the enemy stays.
+        if (moveList.Count == 0)
+            return;
         AttemptMove(moveList[moveList.Count - 1].X - (int)transform.position.x, moveList[moveList.Count - 1].Y - (int)transform.position.y);
     }
 

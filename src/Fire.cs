@@ -72,9 +72,13 @@ public class Fire : MovingObject
         }
     }
 
+    /// <summary>
+    /// A blocked fire goes out; OnDestroy takes it off the manager's list.
+    /// </summary>
     protected override void OnCantMove(GameObject go)
     {
         Debug.Log("colisao");
+        Destroy(gameObject);
     }
 
     /// <summary>

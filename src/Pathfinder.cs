@@ -224,11 +224,11 @@ public static class Pathfinder
         // Off-map coordinates wrap around the edge: with width 10, x = -1 maps to 9 and x = 12
         // maps to 2.
         if (x < 0) //Normalize X coordinates if we try to get an element off the map
-            x = MAP_WIDTH - ((-1 * x % MAP_WIDTH) + 1);
+            x = MAP_WIDTH - 1 - ((-1 * x - 1) % MAP_WIDTH);
         if (x > MAP_WIDTH - 1)
             x %= MAP_WIDTH;
         if (y < 0) //Normalize Y coordinates if we try to get an element off the map
-            y = MAP_HEIGHT - ((-1 * y % MAP_HEIGHT) + 1);
+            y = MAP_HEIGHT - 1 - ((-1 * y - 1) % MAP_HEIGHT);
         if (y > MAP_HEIGHT - 1)
             y %= MAP_HEIGHT;
 

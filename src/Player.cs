@@ -266,7 +266,7 @@ public class Player : MovingObject {
         windowInfoLittle.transform.FindChild("WindowInfoText").GetComponent<Text>().text = txt;
         windowInfoLittle.transform.FindChild("WindowInfoName").GetComponent<Text>().text = "Tutorial";
         windowInfoLittle.transform.FindChild("WindowInfoName").GetComponent<Text>().color = Color.yellow;
-        windowInfo.transform.SetSiblingIndex(100);
+        windowInfoLittle.transform.SetSiblingIndex(100);
     }
 
     public void CloseWindowInfoLittle()
@@ -281,7 +281,7 @@ public class Player : MovingObject {
         windowInfoLittle.transform.FindChild("WindowInfoText").GetComponent<Text>().text = "    " + q.GetName() + "\n" + q.GetDescription();
         windowInfoLittle.transform.FindChild("WindowInfoName").GetComponent<Text>().text = "Achievement Complete";
         windowInfoLittle.transform.FindChild("WindowInfoName").GetComponent<Text>().color = new Color32(255, 0, 255, 255);
-        windowInfo.transform.SetSiblingIndex(100);
+        windowInfoLittle.transform.SetSiblingIndex(100);
     }
 
     /// <summary>
@@ -593,11 +593,12 @@ public class Player : MovingObject {
             yield return new WaitForSeconds(0.4f * setupTime);
         }
         cont = 0;
-        // Fades in the first four range markers one at a time. This assumes weaponRange holds at
-        // least four entries when the scan reaches here.
+        // Fades in the first four range markers one at a time, skipping the slots a wall left
+        // empty. This assumes weaponRange holds at least four entries when the scan reaches here.
         while (cont < 4)
         {
-            StartCoroutine(FadeInObject(weaponRange[cont]));
+            if (weaponRange[cont] != null)
+                StartCoroutine(FadeInObject(weaponRange[cont]));
             cont++;
             yield return new WaitForSeconds(0.6f * setupTime);
         }
@@ -736,8 +737,9 @@ public class Player : MovingObject {
         for(int i = 0; i < weaponRange.Length; i++)
         {
             // These Color components are 0..1 floats, so 255 is clamped to full blue; alpha 0 is
-            // what hides the markers.
-            weaponRange[i].GetComponent<SpriteRenderer>().color = new Color(0,0,255,0);
+            // what hides the markers. A wall leaves its slot empty.
+            if (weaponRange[i] != null)
+                weaponRange[i].GetComponent<SpriteRenderer>().color = new Color(0,0,255,0);
         }
         UIWeapon.GetComponent<Image>().color = new Color(1,1,1,0);
         UIArmor.GetComponent<Image>().color = new Color(1, 1, 1, 0);
@@ -811,12 +813,14 @@ public class Player : MovingObject {
 
 	/// <summary>
 	/// Skips the intro. StopAllCoroutines also stops the tutorial pulse and the fuel drain
-	/// coroutine, so the scan's tiles and markers are removed here. It then snaps the HUD to its
-	/// final full values and lets the player act.
+	/// coroutine, so the timed mode's drain starts again and the scan's tiles and markers are
+	/// removed here. It then snaps the HUD to its final full values and lets the player act.
 	/// </summary>
 	public void StopAnimations()
     {
 		base.StopAllCoroutines ();
+		if (newGameMode)
+			StartCoroutine ("RemoveFuelOverTime");
 		foreach (GameObject g in scanObjects)
 			Destroy (g);
 		// The scan would have faded the player's markers in; they are rebuilt shown.
@@ -2345,14 +2349,13 @@ public class Player : MovingObject {
 		}
         else if (go.tag == "ChestGold")
         {
-            // Key flies to the chest and uses itself up through the callback. Lockpick opens it
-            // immediately and also calls RemoveMisc for Key. With both items, both paths run on
-            // the same chest.
+            // Key flies to the chest and uses itself up through the callback. Without a Key,
+            // Lockpick opens it immediately.
             if (HasMiscItem(MiscItems.Key))
             {
                 GameManager.instance.FloatingImageToWorld(GetMiscObj(MiscItems.Key).GetComponent<Image>().sprite, GetMiscObj(MiscItems.Key).GetComponent<Image>().color, Camera.main.ScreenToWorldPoint(GetMiscObj(MiscItems.Key).transform.position), go, DestroyAndRemoveFromMapChest, go);
             }
-            if (HasMiscItem(MiscItems.Lockpick))
+            else if (HasMiscItem(MiscItems.Lockpick))
             {
                 DestroyAndRemoveFromMapChest(go);
             }
@@ -2366,7 +2369,7 @@ public class Player : MovingObject {
                 GetMiscObj(MiscItems.Key).SetActive(false);
                 GameManager.instance.FloatingImageToWorld(GetMiscObj(MiscItems.Key).GetComponent<Image>().sprite, GetMiscObj(MiscItems.Key).GetComponent<Image>().color, Camera.main.ScreenToWorldPoint(GetMiscObj(MiscItems.Key).transform.position), go, DestroyAndRemoveFromMap, go);
             }
-            if (HasMiscItem(MiscItems.Lockpick))
+            else if (HasMiscItem(MiscItems.Lockpick))
             {
                 DestroyAndRemoveFromMap(go);
             }
@@ -2538,8 +2541,7 @@ public class Player : MovingObject {
             }
             return;
         }
-        // Null marker slots leave the default (0,0,0) in hold. An enemy at the origin would
-        // therefore match.
+        // Null marker slots leave the default (0,0,0) in hold and match no enemy.
         Vector3[] hold = new Vector3[weaponRange.Length];
         for (int i = 0; i < weaponRange.Length; i++)
         {
@@ -2557,7 +2559,7 @@ public class Player : MovingObject {
             }
             for (int j = 0; j < weaponRange.Length; j++)
             {
-                if (e.transform.position.x == hold[j].x)
+                if (weaponRange[j] != null && e.transform.position.x == hold[j].x)
                 {
                     if (e.transform.position.y == hold[j].y)
                     {
@@ -2592,7 +2594,7 @@ public class Player : MovingObject {
             }
             for (int j = 0; j < weaponRange.Length; j++)
             {
-                if (e.transform.position.x == hold[j].x)
+                if (weaponRange[j] != null && e.transform.position.x == hold[j].x)
                 {
                     if (e.transform.position.y == hold[j].y && !e.isShadow)
                     {
@@ -2657,8 +2659,10 @@ public class Player : MovingObject {
             if (HasMiscItem(MiscItems.Ankh))
             {
                 // The UI icon is found through the matching index in items. This relies on UIMisc
-                // and items being appended and removed together so their indices stay aligned.
-                RemoveMisc(UIMisc[items.FindIndex(x => x == MiscItems.Ankh)]);
+                // and items being appended and removed together so their indices stay aligned. A
+                // Sapling standing in for the Ankh has no Ankh icon to give up.
+                if (items.Contains(MiscItems.Ankh))
+                    RemoveMisc(UIMisc[items.FindIndex(x => x == MiscItems.Ankh)]);
                 hpMax = 1;
                 hp = 1;
                 GetComponent<HealthBar>().SetHPMax(1);
@@ -2669,7 +2673,8 @@ public class Player : MovingObject {
             }
             if (HasMiscItem(MiscItems.Ankh2))
             {
-                RemoveMisc(UIMisc[items.FindIndex(x => x == MiscItems.Ankh2)]);
+                if (items.Contains(MiscItems.Ankh2))
+                    RemoveMisc(UIMisc[items.FindIndex(x => x == MiscItems.Ankh2)]);
                 hpMax = 1;
                 hp = 0.5f;
                 GetComponent<HealthBar>().SetHPMax(1);

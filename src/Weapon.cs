@@ -51,7 +51,7 @@ public class Weapon : MonoBehaviour
         if (numberColor == 4)
         {
             material = WeaponMaterial.Gold;
-            gameObject.GetComponent<SpriteRenderer>().color = new Color(255, 200, 00);
+            gameObject.GetComponent<SpriteRenderer>().color = new Color32(255, 200, 0, 255);
         }
 
         if (numberColor == 5)
@@ -76,7 +76,7 @@ public class Weapon : MonoBehaviour
 
 
         if (w == WeaponMaterial.Gold)
-            return new Color(255, 200, 00);
+            return new Color32(255, 200, 0, 255);
 
         
         // Dark and any other value fall back to white.
