@@ -52,8 +52,10 @@ public class DebuffBar : MonoBehaviour{
 		debuffs[debuffs.Count-1].transform.position = (new Vector3((debuffs.Count-1)*32,-16)) + GameObject.Find("DebuffText").transform.position;
 		GameObject temp = new GameObject("DebuffContText");
 		temp.AddComponent<Text>();
-		// The clone is the one used; the template object created just before stays in the scene.
+		// The clone is the one used; the template object created just before goes.
+		GameObject template = temp;
 		temp = Instantiate<GameObject>(temp);
+		Destroy(template);
 		temp.GetComponent<Text>().font = GameObject.Find("DebuffText").GetComponent<Text>().font;
 		temp.GetComponent<Text>().text = ""+cont;
 		temp.GetComponent<Text>().fontSize = 18;
@@ -78,10 +80,11 @@ public class DebuffBar : MonoBehaviour{
 		for(int i = debuffsCont.Count-1; i > -1; i--){
 			if(this.debuffsCont[i] <= 0){
 				Debug.Log ("hea");
-				// Each later icon takes its left neighbour's position, closing the gap left by the
-				// removed one.
+				// Each later icon and its count take their left neighbour's position, closing the
+				// gap left by the removed one.
 				for(int x = debuffsCont.Count - 1; x > i; x--){
 					this.debuffs[x].transform.position = this.debuffs[x-1].transform.position;
+					this.debuffsText[x].transform.position = this.debuffsText[x-1].transform.position;
 				}
 				GameObject temp = this.debuffs[i];
 				Destroy(temp);
@@ -108,6 +111,7 @@ public class DebuffBar : MonoBehaviour{
 				Debug.Log ("hea");
 				for(int x = debuffsCont.Count - 1; x > i; x--){
 					this.debuffs[x].transform.position = this.debuffs[x-1].transform.position;
+					this.debuffsText[x].transform.position = this.debuffsText[x-1].transform.position;
 				}
 				GameObject temp = this.debuffs[i];
 				Destroy(temp);
@@ -135,6 +139,7 @@ public class DebuffBar : MonoBehaviour{
 				Debug.Log ("hea");
 				for(int x = debuffsCont.Count - 1; x > i; x--){
 					this.debuffs[x].transform.position = this.debuffs[x-1].transform.position;
+					this.debuffsText[x].transform.position = this.debuffsText[x-1].transform.position;
 				}
 				GameObject temp = this.debuffs[i];
 				Destroy(temp);
@@ -161,6 +166,7 @@ public class DebuffBar : MonoBehaviour{
 				Debug.Log ("hea");
 				for(int x = debuffsCont.Count - 1; x > i; x--){
 					this.debuffs[x].transform.position = this.debuffs[x-1].transform.position;
+					this.debuffsText[x].transform.position = this.debuffsText[x-1].transform.position;
 				}
 				GameObject temp = this.debuffs[i];
 				Destroy(temp);

@@ -152,6 +152,11 @@ public class HealthBar : MonoBehaviour
        {
            Destroy(hearts[i]);
        }
+       // Set clears the debuff list, so its icons go with the old row.
+       foreach (GameObject g in debuffs)
+       {
+           Destroy(g);
+       }
        hearts = new List<GameObject>();
        Set(value, GameObject.Find("HPText").transform);
        SetScale(scale);
@@ -178,9 +183,9 @@ public class HealthBar : MonoBehaviour
 	public void UpdateHP(float health)
 	{
 		int i = 0;
-		// The loop needs health to fall to zero or below before it runs out of hearts; health
-		// above the heart count indexes past the list.
-		while(true)
+		// The loop stops when health falls to zero or below, or when it runs out of hearts, as a
+		// shadow's empty row does at once.
+		while(i < hearts.Count)
 		{
 			if(health >= 1) 
 			{

@@ -48,6 +48,7 @@ public class QuestMenu : MonoBehaviour {
 	public Sprite boxImageClose;
 	Vector3 sizeBox;
 	Vector3 posBox;
+	Vector3 posItem;
 	int isWaitingForClick = 0;
 	void Awake() {
 		StoreEvents.OnSoomlaStoreInitialized += onSoomlaStoreInitialized;
@@ -76,6 +77,7 @@ public class QuestMenu : MonoBehaviour {
 		barraFill.transform.localScale = new Vector3(138f/s.xpNextLevel*s.xpAtual, 1);
 		sizeBox = boxImage.transform.localScale;
 		posBox = boxImage.transform.position;;
+		posItem = item.transform.position;
 		int top = PlayerPrefs.GetInt("TopScore");
 		GameObject.Find("TopScoreText").GetComponent<Text>().text = (s.lang == SystemLanguage.English?"Top Score: ":"Melhor Pontuação: ")+top;
 		List<Quest> l = s.quests;
@@ -214,7 +216,8 @@ public class QuestMenu : MonoBehaviour {
 			StopAllCoroutines();
 			boxImage.GetComponent<Image>().color = new Color(1,1,1,0);
 			StartCoroutine(AlphaCR(boxImage,0.02f));
-			Destroy(g);
+			// Every box shows the same reward item, so it goes back to its place as the box does.
+			g.transform.position = posItem;
 		}
 	}
 	protected IEnumerator SizeUpWithSpawn(GameObject t){

@@ -16,9 +16,10 @@ public static class SaveLoad {
 	public static void Save(){
 		savedGame = GameManager.instance;
 		BinaryFormatter bf = new BinaryFormatter();
-		FileStream file = File.Create(Application.persistentDataPath+ "/savedGames.gd");
-		bf.Serialize(file,savedGame);
-		file.Close();
+		// The file is closed even when serializing throws.
+		using(FileStream file = File.Create(Application.persistentDataPath+ "/savedGames.gd")){
+			bf.Serialize(file,savedGame);
+		}
 	}
 	/// <summary>
 	/// Loads the game.
@@ -26,9 +27,9 @@ public static class SaveLoad {
 	public static void Load(){
 		if(File.Exists(Application.persistentDataPath+ "/savedGames.gd")){
 			BinaryFormatter bf = new BinaryFormatter();
-			FileStream file = File.Open(Application.persistentDataPath + "/savedGames.gd", FileMode.Open);
-			savedGame = (GameManager)bf.Deserialize(file);
-			file.Close();
+			using(FileStream file = File.Open(Application.persistentDataPath + "/savedGames.gd", FileMode.Open)){
+				savedGame = (GameManager)bf.Deserialize(file);
+			}
 			GameManager.instance = savedGame;
 		}
 	}

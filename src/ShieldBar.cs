@@ -132,7 +132,7 @@ public class ShieldBar : MonoBehaviour {
 	/// </summary>
 	/// <returns>The last full.</returns>
 	public Vector3 GetLastFull(){
-		for(int i = hearts.Count-1; i > 0; i--){
+		for(int i = hearts.Count-1; i >= 0; i--){
 			if(hearts[i].GetComponent<Image>().sprite == full){
 				return hearts[i].transform.position;
 			}

@@ -142,6 +142,14 @@ public class MenuTests : GameTest
 		Do("fire", "wait 2");
 		Assert.Equal(0, Object.FindObjectOfType<SystemInfo>().boxes);
 		Assert.Contains("BoxCount: 0", Look());
+
+		// A second box in the same visit opens and closes as the first did.
+		Object.FindObjectOfType<SystemInfo>().boxes = 1;
+		Do("call QuestMenu OpenBox", "wait 1", "fire");
+		Assert.Contains("New Item!", Look());
+		Do("fire", "wait 2");
+		Assert.DoesNotContain("New Item!", Look());
+		Assert.False(Object.FindObjectOfType<QuestMenu>().backAlpha.activeSelf);
 	}
 
 	[Fact]

@@ -132,9 +132,17 @@ public class RunTests : GameTest
 
 		p.weapon.GetComponent<Weapon>().material = WeaponMaterial.Dark;
 		Enemy victim = PlaceEnemy(Board.enemyTiles1[0], 0, 1);
+		// Its poison icons go with its hearts when it turns; the heartless shadow, with no enemy
+		// to follow, takes the poison's next tick and gives the turn back.
+		victim.Poison(2);
+		GameObject[] icons = victim.GetComponent<HealthBar>().debuffs.ToArray();
 		Do("key Space");
 		Tap(0, 1);
 		Assert.True(victim != null && victim.isShadow);
+		Assert.All(icons, i => Assert.True(i == null));
+		Do("call Player SkipTurn");
+		Assert.Empty(Engine.Errors);
+		Assert.True(GameManager.instance.playersTurn);
 	}
 
 	[Fact]
@@ -223,6 +231,15 @@ public class RunTests : GameTest
 		Assert.Equal(3f, p.hp);
 		Do("call Player SkipTurn");
 		Assert.Equal(2.5f, p.hp);
+
+		// An archer turned shadow with no other enemy aims at itself: its line holds nothing, and
+		// the turn comes back.
+		slime.OnHit(10);
+		Enemy archer = PlaceEnemy(Board.enemyTiles1[2], 3, 0);
+		archer.ShadowTransform();
+		Do("call Player SkipTurn");
+		Assert.Empty(Engine.Errors);
+		Assert.True(GameManager.instance.playersTurn);
 	}
 
 	[Fact]

@@ -87,6 +87,8 @@ public class WorldTests : GameTest
 	{
 		Player p = Arena();
 		Vector3 at = p.transform.position;
+		// With no common or uncommon item left in the pool, a chest still gives one.
+		Board.itemPool.RemoveAll(i => i.GetComponent<ItemSell>().rarity < ItemRarity.Rare);
 		Place(Board.chest, 1, 0);
 		Tap(1, 0);
 		Assert.DoesNotContain(Tagged("Chest"), c => c.transform.position == at + new Vector3(1, 0));
@@ -277,6 +279,12 @@ public class WorldTests : GameTest
 	public void TheBagOpensAndItsItemsAreUsed()
 	{
 		Player p = Arena();
+		// When the first effect runs out, the next one's count moves left with its icon.
+		DebuffBar bar = p.GetComponent<DebuffBar>();
+		p.Poison(1);
+		p.BuffDmg(2);
+		Do("call Player SkipTurn");
+		Assert.Equal(bar.debuffs.Single().transform.position + new Vector3(30, -30), bar.debuffsText.Single().transform.position);
 		Place(Item("Misc_MedPack"), 1, 0);
 		Tap(1, 0);
 		Place(GameManager.instance.potions[0], -1, 0);
@@ -316,6 +324,13 @@ public class WorldTests : GameTest
 	public void DeathShowsTheScoreUnlessAnAnkhRevives()
 	{
 		Player p = Arena();
+		// A Sapling whose roll stands for the Ankh revives, with no Ankh to give up.
+		Place(Board.sapling, 0, 1);
+		Tap(0, 1);
+		p.saplingEffect = MiscItems.Ankh;
+		p.OnHit(3);
+		Assert.Equal(1f, p.hp);
+		Assert.Contains(MiscItems.Sapling, p.items);
 		Place(Item("Misc_Ankh"), 1, 0);
 		Tap(1, 0);
 		p.OnHit(3);
