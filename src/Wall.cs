@@ -43,6 +43,9 @@ public class Wall : MonoBehaviour
     void OnTriggerEnter2D(Collider2D other)
     {
         if (other.tag == "Projectile")
+        {
+            other.GetComponent<Bullet>().isFlying = false;
             Destroy(other.gameObject);
+        }
     }
 }

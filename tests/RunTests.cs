@@ -177,6 +177,14 @@ public class RunTests : GameTest
 		Assert.True(hunted == null);
 		Assert.Equal(1, info.quests[1].qtAtual);
 
+		// A wall stops a shot: no arrow lies behind it, and its flight ends cleanly.
+		p.bullets = 1;
+		Place(Board.wallTiles[0], 0, 1);
+		Do("key Space", "key Space");
+		Tap(0, 2);
+		Assert.DoesNotContain(Tagged("Projectile"), a => a.transform.position.y > p.transform.position.y);
+		Assert.Empty(Engine.Errors);
+
 		// Arrows, dropped or missed, the player's trap and ExplosiveGold's coin go with their floor.
 		p.bullets = 1;
 		Do("key Space", "key Space");
@@ -232,10 +240,15 @@ public class RunTests : GameTest
 		Do("call Player SkipTurn");
 		Assert.Equal(2.5f, p.hp);
 
-		// An archer turned shadow with no other enemy aims at itself: its line holds nothing, and
-		// the turn comes back.
+		// An archer's shot that hits the player takes half a heart and ends its flight cleanly.
 		slime.OnHit(10);
 		Enemy archer = PlaceEnemy(Board.enemyTiles1[2], 3, 0);
+		Do("call Player SkipTurn", "call Player SkipTurn");
+		Assert.Equal(2f, p.hp);
+		Assert.Empty(Engine.Errors);
+
+		// An archer turned shadow with no other enemy aims at itself: its line holds nothing, and
+		// the turn comes back.
 		archer.ShadowTransform();
 		Do("call Player SkipTurn");
 		Assert.Empty(Engine.Errors);

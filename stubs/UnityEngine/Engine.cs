@@ -212,6 +212,9 @@ namespace UnityEngine
 			pendingFire = false;
 
 			RunStarts();
+			// As in Unity, the physics step and its trigger calls come before input, Update and
+			// the coroutines; the destroys they ask for wait for the end of the frame.
+			RunTriggers();
 			if (mouseUpTarget != null && !holding)
 			{
 				SendMessage(mouseUpTarget, "OnMouseUp", null, null);
@@ -242,7 +245,6 @@ namespace UnityEngine
 
 			RunCoroutines();
 			RunTimers();
-			RunTriggers();
 			FlushDestroys();
 			Compact();
 			if (pendingLevel != null)
