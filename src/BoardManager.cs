@@ -999,7 +999,7 @@ public partial class BoardManager : MonoBehaviour
 			DrawCorridor (new Vector2 (roomOff.center.x, roomOnPath.center.y) + new Vector2(0, -1), roomOff.center + new Vector2(0, -1));
 		}
 
-		bool gambleRoom = UnityEngine.Random.Range (0, 100) > 50 ? true : false;
+		bool gambleRoom = UnityEngine.Random.Range (0, 100) > 50;
 		int j2 = -1;
 		if (gambleRoom) {
 			j2 = UnityEngine.Random.Range (0, salas.Count);
@@ -1007,7 +1007,7 @@ public partial class BoardManager : MonoBehaviour
 		// At most one room, picked only half the time, also gets a gamble.
 		for (int i = 0; i < salas.Count; i++) {
 			Rect r = salas [i];
-			PlaceEnemies (r, i == j2 ? true : false, (UnityEngine.Random.Range (0, 100) > 50 ? true : false));
+			PlaceEnemies (r, i == j2, UnityEngine.Random.Range (0, 100) > 50);
 		}
 		// Enemies spawned at the exit are killed at once. They join GameManager.enemies only in
 		// their Start, so this floor's are found on the board.
@@ -1369,26 +1369,26 @@ public partial class BoardManager : MonoBehaviour
 		// corner, otherwise at minX; only solid wall cells (1) are marked secret.
 		if ((p1.x == minX && p1.y == minY) || (p2.x == minX && p2.y == minY)) {
 			for (int i = (int)minX; i < (int)maxX; i++) {
-				if (GetMapa ((int)i, (int)minY) == 1) {
-					SetMapa ((int)i, (int)minY, 3);
+				if (GetMapa (i, (int)minY) == 1) {
+					SetMapa (i, (int)minY, 3);
 				}
 			}
 
 			for (int i = (int)minY; i < (int)maxY; i++) {
-				if (GetMapa ((int)maxX, (int)i) == 1) {
-					SetMapa ((int)maxX, (int)i, 3);
+				if (GetMapa ((int)maxX, i) == 1) {
+					SetMapa ((int)maxX, i, 3);
 				}
 			}
 		} else {
 			for (int i = (int)minX; i < (int)maxX; i++) {
-				if (GetMapa ((int)i, (int)minY) == 1) {
-					SetMapa ((int)i, (int)minY, 3);
+				if (GetMapa (i, (int)minY) == 1) {
+					SetMapa (i, (int)minY, 3);
 				}
 			}
 
 			for (int i = (int)minY; i < (int)maxY; i++) {
-				if (GetMapa ((int)minX, (int)i) == 1) {
-					SetMapa ((int)minX, (int)i, 3);
+				if (GetMapa ((int)minX, i) == 1) {
+					SetMapa ((int)minX, i, 3);
 				}
 			}
 		}
@@ -1404,19 +1404,19 @@ public partial class BoardManager : MonoBehaviour
 		// excluded since loops stop before them.
 		if ((p1.x == minX && p1.y == minY) || (p2.x == minX && p2.y == minY)) {
 			for (int i = (int)minX; i < (int)maxX; i++) {
-				SetMapa ((int)i, (int)minY, 0);
+				SetMapa (i, (int)minY, 0);
 			}
 
 			for (int i = (int)minY; i < (int)maxY; i++) {
-				SetMapa ((int)maxX, (int)i, 0);
+				SetMapa ((int)maxX, i, 0);
 			}
 		} else {
 			for (int i = (int)minX; i < (int)maxX; i++) {
-				SetMapa ((int)i, (int)minY, 0);
+				SetMapa (i, (int)minY, 0);
 			}
 
 			for (int i = (int)minY; i < (int)maxY; i++) {
-				SetMapa ((int)minX, (int)i, 0);
+				SetMapa ((int)minX, i, 0);
 			}
 		}
 	}

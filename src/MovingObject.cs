@@ -54,7 +54,7 @@ public abstract class MovingObject : MonoBehaviour
         if (hit.transform == null ||
 
             ((GetType() == typeof(Player))
-            && ((Player)GetComponent<Player>()).HasMiscItem(MiscItems.Astral)
+            && GetComponent<Player>().HasMiscItem(MiscItems.Astral)
             && hit.transform.gameObject.GetComponent<Wall>() != null))
         {
             //set last move

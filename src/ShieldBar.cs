@@ -121,7 +121,7 @@ public class ShieldBar : MonoBehaviour {
 	public GameObject GetLastEmptyObject(){
 		for(int i = 0; i < hearts.Count; i++){
 			if(hearts[i].GetComponent<Image>().sprite == empty ||hearts[i].GetComponent<Image>().sprite == half){
-				return hearts[i] as GameObject;
+				return hearts[i];
 			}
 		}
 		return null; //no empty hearts

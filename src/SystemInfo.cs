@@ -131,21 +131,21 @@ public class SystemInfo : MonoBehaviour
             qst.transform.SetParent(this.transform);
             qst.GetComponent<Quest>().SetQuest(QuestType.FindItem);
             // One-shot quests store completion as 1 instead of a running count.
-            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("FindItem", 0) == 1 ? true : false;
+            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("FindItem", 0) == 1;
             quests.Add(qst.GetComponent<Quest>());
 
             qst = Instantiate(quest, Vector3.zero, Quaternion.identity) as GameObject;
             DontDestroyOnLoad(qst);
             qst.transform.SetParent(this.transform);
             qst.GetComponent<Quest>().SetQuest(QuestType.CompleteGame);
-            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("CompleteGame", 0) == 1 ? true : false;
+            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("CompleteGame", 0) == 1;
             quests.Add(qst.GetComponent<Quest>());
 
             qst = Instantiate(quest, Vector3.zero, Quaternion.identity) as GameObject;
             DontDestroyOnLoad(qst);
             qst.transform.SetParent(this.transform);
             qst.GetComponent<Quest>().SetQuest(QuestType.Achiev);
-            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("Achiev", 0) == 1 ? true : false;
+            qst.GetComponent<Quest>().isComplete = PlayerPrefs.GetInt("Achiev", 0) == 1;
             quests.Add(qst.GetComponent<Quest>());
 
             // Runs after all saved counts are loaded so each quest can mark itself complete from
