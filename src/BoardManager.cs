@@ -599,7 +599,7 @@ public partial class BoardManager : MonoBehaviour
 		// becomes (9,12) and the exit sits at (4, 9).
 		Vector3 pos = new Vector3 (sizeX / 2, sizeY - 3);
 		exitInstance = InstantiateBoard (exit, pos);
-		FindObjectOfType<Arrow> ().GetComponent<Arrow> ().SetExit (exitInstance.transform);
+		FindObjectOfType<Arrow> ().SetExit (exitInstance.transform);
 
 		for (int i = 0; i < columns; i++) {
 			for (int j = 0; j < rows; j++) {
@@ -921,7 +921,7 @@ public partial class BoardManager : MonoBehaviour
 		// The exit goes at the first room's centre and the player is placed at the last room's, so
 		// they differ only when two or more rooms were accepted.
 		go = InstantiateBoard(exit, new Vector3 (((int)salas [0].center.x), (int)salas [0].center.y));
-		FindObjectOfType<Arrow> ().GetComponent<Arrow> ().SetExit (go.transform);
+		FindObjectOfType<Arrow> ().SetExit (go.transform);
 		int shopRoom = UnityEngine.Random.Range (0, 4);
 		int goldRoom = UnityEngine.Random.Range (0, 4);
 		int itemRoom = UnityEngine.Random.Range (0, 4);

@@ -866,7 +866,7 @@ public class Enemy : MovingObject
                 other.transform.SetParent(transform);
                 other.transform.position = transform.position;
                 other.GetComponent<Bullet>().SetStuck();
-                OnHit(FindObjectOfType<Player>().GetComponent<Player>().weapon.GetComponent<Weapon>().damage, DamageType.Physical);
+                OnHit(FindObjectOfType<Player>().weapon.GetComponent<Weapon>().damage, DamageType.Physical);
 
                 if (FindObjectOfType<SystemInfo>() != null && hp <= 0)
                 {

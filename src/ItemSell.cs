@@ -87,11 +87,11 @@ public class ItemSell : MonoBehaviour {
 			// can be halved twice.
 			cost /= 2;
 		}
-		moveText.GetComponent<Text>().text = GetComponent<ItemSell>().cost + "G";
+		moveText.GetComponent<Text>().text = cost + "G";
 		moveText.GetComponent<Text>().fontSize = (int)(moveText.GetComponent<Text>().fontSize * 0.66f);
 		moveText.SetActive(true);
 		moveText.GetComponent<Text>().color = Color.yellow;
-		GameManager.instance.AddItemSell (GetComponent<ItemSell>());
+		GameManager.instance.AddItemSell (this);
 		isSell = true;
 	}
 
@@ -100,7 +100,7 @@ public class ItemSell : MonoBehaviour {
 		cost /= 2;
 		if (moveText != null)
 		{
-			moveText.GetComponent<Text>().text = GetComponent<ItemSell>().cost + "G";
+			moveText.GetComponent<Text>().text = cost + "G";
 		}
 	}
 

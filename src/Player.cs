@@ -741,8 +741,8 @@ public class Player : MovingObject {
             if (weaponRange[i] != null)
                 weaponRange[i].GetComponent<SpriteRenderer>().color = new Color(0,0,255,0);
         }
-        UIWeapon.GetComponent<Image>().color = new Color(1,1,1,0);
-        UIArmor.GetComponent<Image>().color = new Color(1, 1, 1, 0);
+        UIWeapon.color = new Color(1,1,1,0);
+        UIArmor.color = new Color(1, 1, 1, 0);
         GameObject.Find("UIPencil").GetComponent<Image>().color = new Color(1, 1, 1, 0);
         GameObject.Find("TimeImage").GetComponent<Image>().color = new Color(1, 1, 1, 0);
         GameObject.Find("FuelImage").GetComponent<Image>().color = new Color(1, 1, 1, 0);
@@ -835,8 +835,8 @@ public class Player : MovingObject {
 		GameObject.Find("GoldImage").GetComponent<Image>().color = new Color(1, 1, 1, 1);
 		goldText.color = new Color(1, 1, 1, 1);
 		foodText.color = new Color(1, 1, 1, 1);
-		UIWeapon.GetComponent<Image>().color = new Color(1, 1, 1, 1);
-		UIArmor.GetComponent<Image>().color = new Color(1, 1, 1, 1);
+		UIWeapon.color = new Color(1, 1, 1, 1);
+		UIArmor.color = new Color(1, 1, 1, 1);
 		GameObject.Find("UIPencil").GetComponent<Image>().color = new Color(1, 1, 1, 1);
 		GameObject.Find("TimeImage").GetComponent<Image>().color = new Color(1, 1, 1, 1);
 	}
@@ -930,7 +930,7 @@ public class Player : MovingObject {
 			holder = activeItem;
 			activeItem = item;
 			UIActive.sprite = activeItem.GetComponent<SpriteRenderer> ().sprite;
-			UIActive.GetComponent<Image> ().color = Color.white;
+			UIActive.color = Color.white;
 			ActiveButtonCheck ();
 		}
 		SetMiscText (item.GetComponent<ItemSelectDescription> ().GetDescription ());
@@ -2470,7 +2470,7 @@ public class Player : MovingObject {
 		base.OnFinishMoving ();
         SetRange();
         GameManager.instance.boardScript.ComputeShadows();
-        FindObjectOfType<Arrow>().GetComponent<Arrow>().OnMove();
+        FindObjectOfType<Arrow>().OnMove();
         if (HasMiscItem(MiscItems.Magnet))
         {
             Gold[] gg = FindObjectsOfType<Gold>();
@@ -2723,13 +2723,13 @@ public class Player : MovingObject {
         if (!usingGun)
         {
 			UIWeapon.sprite = weapon.GetComponent<SpriteRenderer> ().sprite;
-			UIWeapon.GetComponent<Image>().color = weapon.GetComponent<SpriteRenderer>().color;
+			UIWeapon.color = weapon.GetComponent<SpriteRenderer>().color;
 			UpdateKill();
 		}
         else if (tool == 1 && bullets > 0)
         {
             UIWeapon.sprite = bow.GetComponent<SpriteRenderer>().sprite;
-            UIWeapon.GetComponent<Image>().color = bow.GetComponent<SpriteRenderer>().color;
+            UIWeapon.color = bow.GetComponent<SpriteRenderer>().color;
         }
         else
         {
@@ -2739,7 +2739,7 @@ public class Player : MovingObject {
                 StopCoroutine(tutorialRoutine);
             }
             UIWeapon.sprite = boots.GetComponent<SpriteRenderer>().sprite;
-            UIWeapon.GetComponent<Image>().color = boots.GetComponent<SpriteRenderer>().color;
+            UIWeapon.color = boots.GetComponent<SpriteRenderer>().color;
         }
         SetRange();
 		EnemyAroundActivate();
@@ -2764,7 +2764,7 @@ public class Player : MovingObject {
                 return;
             }
 			UIWeapon.sprite = weapon.GetComponent<SpriteRenderer>().sprite;
-			UIWeapon.GetComponent<Image>().color = weapon.GetComponent<SpriteRenderer>().color;
+			UIWeapon.color = weapon.GetComponent<SpriteRenderer>().color;
             UpdateKill();
         }
 		else
@@ -2774,14 +2774,14 @@ public class Player : MovingObject {
 					return;
 				}
 				UIWeapon.sprite = bow.GetComponent<SpriteRenderer>().sprite;
-				UIWeapon.GetComponent<Image>().color = bow.GetComponent<SpriteRenderer>().color;
+				UIWeapon.color = bow.GetComponent<SpriteRenderer>().color;
 			}
 			if (tool == 2) {
 				if (boots == null) {
 					return;
 				}
 				UIWeapon.sprite = boots.GetComponent<SpriteRenderer>().sprite;
-				UIWeapon.GetComponent<Image>().color = boots.GetComponent<SpriteRenderer>().color;
+				UIWeapon.color = boots.GetComponent<SpriteRenderer>().color;
 			}
         }
         SetRange();

@@ -99,7 +99,7 @@ public class Weapon : MonoBehaviour
                 material = mat;
                 
                 gameObject.GetComponent<SpriteRenderer>().color = GetColor(mat);
-                UIWeapon.GetComponent<UnityEngine.UI.Image>().color = gameObject.GetComponent<SpriteRenderer>().color;
+                UIWeapon.color = gameObject.GetComponent<SpriteRenderer>().color;
                 if (mat == WeaponMaterial.Durasteel)
                     damage = 2;
                 return;
@@ -125,16 +125,16 @@ public class Weapon : MonoBehaviour
 
         if (cont >= contBlood && material == WeaponMaterial.Blood)
         {
-            FindObjectOfType<Player>().GetComponent<Player>().Heal(0.5f, true);
+            FindObjectOfType<Player>().Heal(0.5f, true);
             cont = 0;
         }
         if (cont >= contEnergy && material == WeaponMaterial.Energy)
         {
-            FindObjectOfType<Player>().GetComponent<Player>().AddFuel(5);
+            FindObjectOfType<Player>().AddFuel(5);
             cont = 0;
         }
 
-        FindObjectOfType<Player>().GetComponent<Player>().UpdateKill();
+        FindObjectOfType<Player>().UpdateKill();
     }
 
     /// <summary>
