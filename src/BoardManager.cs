@@ -104,8 +104,7 @@ public partial class BoardManager : MonoBehaviour
 
 		List<GameObject> achiItens = FindObjectOfType<SystemInfo> ().itemsAchievements;
 		for (int i = 0; i < achiItens.Count; i++) {
-			bool qu = FindObjectOfType<SystemInfo> ().quests [i].isComplete;
-			if (qu) {
+			if (FindObjectOfType<SystemInfo> ().quests [i].isComplete) {
 				itemPool.Add (achiItens [i]);
 			}
 		}
@@ -1016,7 +1015,7 @@ public partial class BoardManager : MonoBehaviour
 				item.OnHit (1000, DamageType.Physical);
 			}
 		}
-		FindObjectOfType<Player> ().SetPositionSetup (new Vector3 (((int)salas[salas.ToArray ().Length - 1].center.x), (int)salas[salas.ToArray ().Length - 1].center.y));
+		FindObjectOfType<Player> ().SetPositionSetup (new Vector3 (((int)salas[salas.Count - 1].center.x), (int)salas[salas.Count - 1].center.y));
 		Camera.main.transform.position = FindObjectOfType<Player> ().transform.position;
 		FindObjectOfType<Player> ().DestroyAnyTouching ();
 		// Each pass links the first room to its nearest remaining room, so the rooms form a chain.
@@ -1223,7 +1222,7 @@ public partial class BoardManager : MonoBehaviour
 		// The tier is level / 4: 0..3 uses set 1, 4..7 set 2, 8..11 set 3, and above that none
 		// spawn.
 		for (int i = 0; i < (int)(room.width * room.height / (12) + (level / 3)); i++) {
-			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
+			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.Count)];
 			if (level / 4 == 0) {
 				InstantiateBoard (enemyTiles1 [UnityEngine.Random.Range (0, enemyTiles1.Length)], pos);
 			}
@@ -1237,17 +1236,17 @@ public partial class BoardManager : MonoBehaviour
 			positions.Remove (pos);
 		}
 		for (int i = 0; i < (int)(room.width * room.height / (12)); i++) {
-			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
+			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.Count)];
 			InstantiateBoard (GetResourceWithGold(), pos);
 			positions.Remove (pos);
 		}
 		if (placeTrap) {
-			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
+			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.Count)];
 			InstantiateBoard (traps [UnityEngine.Random.Range (0, traps.Length)], pos);
 			positions.Remove (pos);
 		}
 		if (placeGamble) {
-			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.ToArray ().Length)];
+			Vector3 pos = positions [UnityEngine.Random.Range (0, positions.Count)];
 			InstantiateBoard (gambles [UnityEngine.Random.Range (0, gambles.Length)], pos);
 		}
 

@@ -242,19 +242,11 @@ public static class Pathfinder
     public static int CalculateH(Int2 s, Int2 e) // start end
     {
         // the distance
-        int discX = e.X;
-        int discY = e.Y;
-        int discX2 = s.X;
-        int discY2 = s.Y;
-
         int cat, cat2;
-        cat = (discX2 - discX) * (discX2 - discX);
-        cat2 = (discY2 - discY) * (discY2 - discY);
+        cat = (s.X - e.X) * (s.X - e.X);
+        cat2 = (s.Y - e.Y) * (s.Y - e.Y);
 
-        double nts = Math.Sqrt(cat + cat2);
-        int ntsInt = (int)nts;
-
-        return ntsInt;
+        return (int)Math.Sqrt(cat + cat2);
     }
 
     public static void AddAdjacent(Node n, ref List<Node> open, ref List<Node> closed, Int2 end)

@@ -76,7 +76,7 @@ public class QuestMenu : MonoBehaviour {
 		xp.text = s.xpAtual+"/"+s.xpNextLevel;
 		barraFill.transform.localScale = new Vector3(138f/s.xpNextLevel*s.xpAtual, 1);
 		sizeBox = boxImage.transform.localScale;
-		posBox = boxImage.transform.position;;
+		posBox = boxImage.transform.position;
 		posItem = item.transform.position;
 		int top = PlayerPrefs.GetInt("TopScore");
 		GameObject.Find("TopScoreText").GetComponent<Text>().text = (s.lang == SystemLanguage.English?"Top Score: ":"Melhor Pontuação: ")+top;

@@ -144,8 +144,7 @@ public class Weapon : MonoBehaviour
     {
         if (material == WeaponMaterial.Blood)
         {
-            int ret = contBlood - cont;
-            return "" + ret;
+            return "" + (contBlood - cont);
         }
 
         return "";
