@@ -17,7 +17,7 @@ public class Boss : MonoBehaviour{
 		// The fire boss only shoots on turns where movementTurnsA is above zero, while the spawn
 		// boss acts only when it is exactly zero.
 		if(this.type == BossType.Fire && this.GetComponent<Enemy>().movementTurnsA > 0){
-			GetComponent<SpriteRenderer>().color = new Color(1.0f,0,0);
+			GetComponent<SpriteRenderer>().color = Color.red;
 			GameObject t =  Instantiate(go, transform.position, Quaternion.identity) as GameObject;
 			// Each fire is aimed at "Player" with a unit direction and is registered with the
 			// GameManager so it takes part in turn updates.

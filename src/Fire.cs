@@ -64,7 +64,7 @@ public class Fire : MovingObject
             }
         }
 
-        if (h || AttemptClickAny(new Vector3(0, 0)) != null || isDestroy || GameManager.instance.boardScript.GetMapa((int)transform.position.x, (int)transform.position.y) > 0)
+        if (h || AttemptClickAny(Vector3.zero) != null || isDestroy || GameManager.instance.boardScript.GetMapa((int)transform.position.x, (int)transform.position.y) > 0)
         {
 			GameManager.instance.RemoveFireFromList(this);
             Destroy(gameObject);

@@ -319,7 +319,7 @@ public abstract class MovingObject : MonoBehaviour
     /// </summary>
     public void DestroyAnyTouching()
     {
-        GameObject hitComp = AttemptClickAny(new Vector3(0, 0));
+        GameObject hitComp = AttemptClickAny(Vector3.zero);
 
         if (hitComp != null)
         {

@@ -831,14 +831,14 @@ public class Player : MovingObject {
 		shield = shieldMax;
 		GetComponent<ShieldBar> ().UpdateShield (shield);
 		lampFuel = lampFuelHold;
-		GameObject.Find("FuelImage").GetComponent<Image> ().color = new Color (1, 1, 1, 1);
-		GameObject.Find("GoldImage").GetComponent<Image>().color = new Color(1, 1, 1, 1);
-		goldText.color = new Color(1, 1, 1, 1);
-		foodText.color = new Color(1, 1, 1, 1);
-		UIWeapon.color = new Color(1, 1, 1, 1);
-		UIArmor.color = new Color(1, 1, 1, 1);
-		GameObject.Find("UIPencil").GetComponent<Image>().color = new Color(1, 1, 1, 1);
-		GameObject.Find("TimeImage").GetComponent<Image>().color = new Color(1, 1, 1, 1);
+		GameObject.Find("FuelImage").GetComponent<Image> ().color = Color.white;
+		GameObject.Find("GoldImage").GetComponent<Image>().color = Color.white;
+		goldText.color = Color.white;
+		foodText.color = Color.white;
+		UIWeapon.color = Color.white;
+		UIArmor.color = Color.white;
+		GameObject.Find("UIPencil").GetComponent<Image>().color = Color.white;
+		GameObject.Find("TimeImage").GetComponent<Image>().color = Color.white;
 	}
 
     /// <summary>
