@@ -207,13 +207,13 @@ public static class Pathfinder
             minF = minF.parent;
         }
 
-        List<Int2> retns = new List<Int2>();
+        List<Int2> positions = new List<Int2>();
         foreach (Node n in path)
         {
-            retns.Add(n.pos);
+            positions.Add(n.pos);
         }
 
-        return retns;
+        return positions;
     }
 
     public static int GetMap(int x, int y)

@@ -1297,17 +1297,17 @@ public class Player : MovingObject {
             // and Swap expect an enemy on the tile; Teleport uses the raw offset.
             if (activeItem.GetComponent<ActiveItem>().type == ActiveItems.Pet)
             {
-                GameObject exp = AttemptClick<Enemy>((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
-                exp.GetComponent<Enemy>().Follow();
+                GameObject enemy = AttemptClick<Enemy>((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
+                enemy.GetComponent<Enemy>().Follow();
                 EndTurn();
                 SetRange();
             }
             if (activeItem.GetComponent<ActiveItem>().type == ActiveItems.Swap)
             {
-                GameObject exp = AttemptClick<Enemy>((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
+                GameObject enemy = AttemptClick<Enemy>((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
                 Vector3 pos = transform.position;
-                transform.position = exp.transform.position;
-                exp.transform.position = pos;
+                transform.position = enemy.transform.position;
+                enemy.transform.position = pos;
                 EndTurn();
                 SetRange();
             }
@@ -1350,17 +1350,17 @@ public class Player : MovingObject {
                 SoundManager.instance.RandomizeSfx(shootSound);
             }
 			else if (wtype == WeaponType.Dagger || wtype == WeaponType.LongSword || wtype == WeaponType.Shovel) {
-				GameObject exp = AttemptClick<Enemy> ((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
-				if (exp != null) {
+				GameObject target = AttemptClick<Enemy> ((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
+				if (target != null) {
 					SoundManager.instance.RandomizeSfx (hitSound);
 					attacked = true;
-					Vector3 newPos = exp.transform.position;
+					Vector3 newPos = target.transform.position;
 					// The damage type comes from the equipped melee weapon's material even though
 					// the hit is resolved here. GetDamage also decrements buff and debuff turns,
 					// so it must run exactly once per attack.
-					exp.GetComponent<Enemy> ().OnHit (GetDamage (), weapon.GetComponent<Weapon> ().material == WeaponMaterial.Dark ? DamageType.Shadow : DamageType.Physical);
+					target.GetComponent<Enemy> ().OnHit (GetDamage (), weapon.GetComponent<Weapon> ().material == WeaponMaterial.Dark ? DamageType.Shadow : DamageType.Physical);
 					OnAttack ();
-					if (exp.GetComponent<Enemy> ().type != EliteType.Retaliate) {
+					if (target.GetComponent<Enemy> ().type != EliteType.Retaliate) {
 						// The counter-attack is resolved in a fixed priority: a block debuff
 						// forces a hit and uses up one debuff turn, then the shield roll, then a
 						// block buff turn, and only then a plain half-point hit. Retaliate elites
@@ -1389,23 +1389,23 @@ public class Player : MovingObject {
 						for (int i = 0; i < GameManager.instance.enemies.Count; i++) {
 							Enemy e = GameManager.instance.enemies [i];
 							bool foundHim = false;
-							if (e.transform.position.x + 1 == exp.transform.position.x) {
-								if (e.transform.position.y == exp.transform.position.y) {
+							if (e.transform.position.x + 1 == target.transform.position.x) {
+								if (e.transform.position.y == target.transform.position.y) {
 									foundHim = true;
 								}
 							}
-							if (e.transform.position.x - 1 == exp.transform.position.x) {
-								if (e.transform.position.y == exp.transform.position.y) {
+							if (e.transform.position.x - 1 == target.transform.position.x) {
+								if (e.transform.position.y == target.transform.position.y) {
 									foundHim = true;
 								}
 							}
-							if (e.transform.position.x == exp.transform.position.x) {
-								if (e.transform.position.y + 1 == exp.transform.position.y) {
+							if (e.transform.position.x == target.transform.position.x) {
+								if (e.transform.position.y + 1 == target.transform.position.y) {
 									foundHim = true;
 								}
 							}
-							if (e.transform.position.x == exp.transform.position.x) {
-								if (e.transform.position.y - 1 == exp.transform.position.y) {
+							if (e.transform.position.x == target.transform.position.x) {
+								if (e.transform.position.y - 1 == target.transform.position.y) {
 									foundHim = true;
 								}
 							}
@@ -1420,7 +1420,7 @@ public class Player : MovingObject {
 					// Dash moves the player onto the tile of the enemy just killed, using the
 					// position saved before OnHit, because the enemy object may move or be removed
 					// during its own OnHit.
-					if (HasMiscItem (MiscItems.Dash) && exp.GetComponent<Enemy> ().GetHP () <= 0) {
+					if (HasMiscItem (MiscItems.Dash) && target.GetComponent<Enemy> ().GetHP () <= 0) {
 						transform.position = newPos;
 						MiscItemSmoothSize (MiscItems.Dash);
 					}
@@ -1428,7 +1428,7 @@ public class Player : MovingObject {
                     // The combo grows only on kills. Any surviving target, any move and any
                     // interaction reset it, and ResetCombo reports the finished combo to
                     // SystemInfo first.
-                    if (exp.GetComponent<Enemy>().GetHP() > 0)
+                    if (target.GetComponent<Enemy>().GetHP() > 0)
                     {
                         ResetCombo();
                     }
@@ -1442,22 +1442,22 @@ public class Player : MovingObject {
 					UpdateTexts();
 					Camera.main.GetComponent<CameraFollow> ().Shake ();
 					if (HasMiscItem(MiscItems.Poison)&&GetChances(40)) {
-						exp.GetComponent<Enemy> ().Poison (3);
+						target.GetComponent<Enemy> ().Poison (3);
 						MiscItemSmoothSize (MiscItems.Poison);
 					}
 					if (HasMiscItem (MiscItems.SkullBasher) && GetChances (20)) {
-						exp.GetComponent<Enemy> ().Stun (3);
+						target.GetComponent<Enemy> ().Stun (3);
 						MiscItemSmoothSize (MiscItems.SkullBasher);
 					}
 					if (HasMiscItem (MiscItems.Corrosion)) {
-						exp.GetComponent<Enemy> ().Corrosion (2);
+						target.GetComponent<Enemy> ().Corrosion (2);
 					}
                     weapon.GetComponent<Weapon> ().Refresh ();
 				}
 				if (wtype == WeaponType.Shovel) {
-					exp = AttemptClick<Wall> ((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
-					if (exp != null) {
-						exp.GetComponent<Wall> ().DamageWall (1);
+					target = AttemptClick<Wall> ((int)(go.transform.position.x - transform.position.x), (int)(go.transform.position.y - transform.position.y));
+					if (target != null) {
+						target.GetComponent<Wall> ().DamageWall (1);
 						animator.SetTrigger ("playerChop");
 						LoseFuel();
 						UpdateTexts();
@@ -1503,12 +1503,12 @@ public class Player : MovingObject {
     /// </summary>
     protected void Shoot(int xDir, int yDir)
     {
-        var exp = GameManager.instance.boardScript.InstantiateBoard(bullet, transform.position);
-        exp.GetComponent<Bullet>().isFlying = true;
-        StartCoroutine(SmoothMovement(new Vector3(transform.position.x + xDir, transform.position.y + yDir), exp));
+        var projectile = GameManager.instance.boardScript.InstantiateBoard(bullet, transform.position);
+        projectile.GetComponent<Bullet>().isFlying = true;
+        StartCoroutine(SmoothMovement(new Vector3(transform.position.x + xDir, transform.position.y + yDir), projectile));
         Vector3 dire = new Vector3(transform.position.x + xDir, transform.position.y + yDir) - transform.position;
         float angle = Mathf.Atan2(dire.y, dire.x) * Mathf.Rad2Deg;
-        exp.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
+        projectile.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
         bullets--;
         tool = 1;
         SetRange();
