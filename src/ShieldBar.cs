@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 
 /// <summary>
-/// Script FROM HUD ASSGINED OBJECT, the ShieldBar: holder of the 3 standard and default hearts.
+/// The shield's row of hearts on the HUD: holder of the 3 standard and default hearts.
 /// </summary>
 public class ShieldBar : MonoBehaviour {
 
@@ -43,7 +43,7 @@ public class ShieldBar : MonoBehaviour {
 	[HideInInspector] public float scaleShield;
 
 	/// <summary>
-	/// Creates a ShieldHealthBar, holder of the 3 things.
+	/// Creates the row of empty hearts, one per point of maxShield.
 	/// </summary>
 	/// <param name="maxShield">Max shield.</param>
 	/// <param name="parent">Parent.</param>
@@ -57,7 +57,7 @@ public class ShieldBar : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Adds the HPM ax.
+	/// Adds one empty heart at the end of the row.
 	/// </summary>
 	public void AddHPMax(){
 		hearts.Add(Instantiate(UIHeart, hearts[hearts.Count-1].transform.position+new Vector3(16*hearts[0].transform.localScale.x,0), Quaternion.identity) as GameObject);
